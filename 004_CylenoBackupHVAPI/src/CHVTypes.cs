@@ -1,6 +1,5 @@
 using System;
 using Cyleno.Backup.Common;
-using Cyleno.Backup.Model.CHV;
 using Cyleno.Backup.HVAPI.SCVMM;
 
 namespace Cyleno.Backup.HVAPI

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Management.Automation;
-using Cyleno.Backup.Model.CHV;
 using Cyleno.Backup.HVAPI.Wrappers;
 using Cyleno.Backup.Common;
 

@@ -67,7 +67,7 @@ namespace Cyleno.Backup.HVAPI.Wrappers
             get
             {
                 //retrieve version only once
-                if (_VmmClientVersion == EVmmVersion.NotSupported)
+                if (_VmmClientVersion == EVmmVersion.WasNotDetected)
                 {
                     if (VMMConsoleHelper.Instance.IsInstalled(EVmmVersion.Vmm2012))
                         _VmmClientVersion = EVmmVersion.Vmm2012;
@@ -91,7 +91,7 @@ namespace Cyleno.Backup.HVAPI.Wrappers
             {
                 try
                 {
-                    if (_VmmServerVersion == EVmmVersion.NotSupported)
+                    if (_VmmServerVersion == EVmmVersion.WasNotDetected)
                     {
                         // A throwaway runspace is used only to read ProductVersion. It is disposed
                         // afterwards, and the server object is disconnected before leaving.
