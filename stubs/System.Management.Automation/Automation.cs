@@ -1,7 +1,6 @@
 // Stand-in for the System.Management.Automation namespace of Windows PowerShell: only the members that
 // 004_CylenoBackupHVAPI uses. PSObject wraps a CLR object and reads its properties case-insensitively,
 // as PowerShell does; RunspaceInvoke hands scripts to the stand-in VMM server (VmmServer.cs).
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -29,7 +28,7 @@ namespace System.Management.Automation
                 return new PSMemberInfoCollection<PSPropertyInfo>(name =>
                 {
                     PropertyInfo prop = BaseObject.GetType().GetProperty(name, Members);
-                    return prop == null ? null : new PSPropertyInfo(prop.Name, prop.GetValue(BaseObject, null));
+                    return prop == null ? null : new PSPropertyInfo(prop.GetValue(BaseObject, null));
                 });
             }
         }
@@ -41,31 +40,15 @@ namespace System.Management.Automation
                 return new PSMemberInfoCollection<PSMethodInfo>(name =>
                 {
                     MethodInfo method = BaseObject.GetType().GetMethods(Members).FirstOrDefault(m => string.Equals(m.Name, name, StringComparison.OrdinalIgnoreCase));
-                    return method == null ? null : new PSMethodInfo(method.Name, args => method.Invoke(BaseObject, args));
+                    return method == null ? null : new PSMethodInfo(args => method.Invoke(BaseObject, args));
                 });
             }
         }
-
-        public override string ToString()
-        {
-            return BaseObject == null ? string.Empty : BaseObject.ToString();
-        }
     }
 
-    public abstract class PSMemberInfo
+    public class PSPropertyInfo
     {
-        protected PSMemberInfo(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
-    }
-
-    public class PSPropertyInfo : PSMemberInfo
-    {
-        internal PSPropertyInfo(string name, object value)
-            : base(name)
+        internal PSPropertyInfo(object value)
         {
             Value = value;
         }
@@ -73,12 +56,11 @@ namespace System.Management.Automation
         public object Value { get; }
     }
 
-    public class PSMethodInfo : PSMemberInfo
+    public class PSMethodInfo
     {
         private readonly Func<object[], object> _invoke;
 
-        internal PSMethodInfo(string name, Func<object[], object> invoke)
-            : base(name)
+        internal PSMethodInfo(Func<object[], object> invoke)
         {
             _invoke = invoke;
         }
@@ -92,7 +74,7 @@ namespace System.Management.Automation
     /// <summary>
     /// Members looked up by name, case-insensitively; null for a name the object lacks.
     /// </summary>
-    public class PSMemberInfoCollection<T> where T : PSMemberInfo
+    public class PSMemberInfoCollection<T>
     {
         private readonly Func<string, T> _lookup;
 
@@ -107,17 +89,14 @@ namespace System.Management.Automation
         }
     }
 
+    /// <summary>
+    /// An account for Get-VMMServer; the stand-in server takes any.
+    /// </summary>
     public class PSCredential
     {
         public PSCredential(string userName, SecureString password)
         {
-            UserName = userName;
-            Password = password;
         }
-
-        public string UserName { get; }
-
-        public SecureString Password { get; }
     }
 
     [Serializable]

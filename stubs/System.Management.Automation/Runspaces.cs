@@ -1,7 +1,6 @@
 // Stand-in for the System.Management.Automation.Runspaces namespace of Windows PowerShell: only the members
 // that 004_CylenoBackupHVAPI uses. A runspace sends each pipeline to the stand-in VMM server (VmmServer.cs);
-// snap-ins and modules are only recorded, since the stand-in server answers the VMM cmdlets itself.
-using System.Collections.Generic;
+// loading the VMM snap-in or module does nothing, since the stand-in server answers the VMM cmdlets itself.
 using System.Collections.ObjectModel;
 using ScvmmStandIn;
 
@@ -9,8 +8,6 @@ namespace System.Management.Automation.Runspaces
 {
     public class RunspaceConfiguration
     {
-        internal readonly List<string> SnapIns = new List<string>();
-
         public static RunspaceConfiguration Create()
         {
             return new RunspaceConfiguration();
@@ -18,15 +15,12 @@ namespace System.Management.Automation.Runspaces
 
         public void AddPSSnapIn(string name, out PSSnapInException warning)
         {
-            SnapIns.Add(name);
             warning = null;
         }
     }
 
     public class InitialSessionState
     {
-        internal readonly List<string> Modules = new List<string>();
-
         public static InitialSessionState CreateDefault()
         {
             return new InitialSessionState();
@@ -34,7 +28,6 @@ namespace System.Management.Automation.Runspaces
 
         public void ImportPSModule(string[] name)
         {
-            Modules.AddRange(name);
         }
     }
 

@@ -17,13 +17,11 @@ namespace ScvmmStandIn
     /// </summary>
     public class VMMServer
     {
-        internal VMMServer(string name, string productVersion)
+        internal VMMServer(string productVersion)
         {
-            Name = name;
             ProductVersion = productVersion;
         }
 
-        public string Name { get; }
         public string ProductVersion { get; }
         public bool IsConnected { get; private set; } = true;
 
@@ -108,7 +106,7 @@ namespace ScvmmStandIn
             {
                 case "get-vmmserver":
                     CheckServer((string)args["ComputerName"]);
-                    return new[] { new VMMServer(_data.ServerName, _data.ProductVersion) };
+                    return new[] { new VMMServer(_data.ProductVersion) };
                 case "remove-vm":
                     var vm = (VM)((PSObject)args["VM"]).BaseObject;
                     if (!_data.VMs.Remove(vm))
