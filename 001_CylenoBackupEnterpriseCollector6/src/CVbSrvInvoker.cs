@@ -104,7 +104,9 @@ namespace Cyleno.Backup.EnterpriseCollector._65
 
     private void CheckMandatoryOutParams(COutSpec mandatoryOutParams, COutSpec outSpec)
     {
-
+      // GetNonSerializedParam throws for an out param that the sent spec names and the reply lacks.
+      foreach (string paramName in mandatoryOutParams.NonSerializedParamNames)
+        outSpec.GetNonSerializedParam(paramName);
     }
 
 
