@@ -8,7 +8,10 @@ using System.Net;
 using Cyleno.Backup.Common;
 using Cyleno.Backup.EnterpriseCollector._65;
 using Cyleno.Backup.EnterpriseCollector.Common;
+using Cyleno.Backup.Interaction.Management;
 using Cyleno.Backup.Model;
+using Cyleno.Backup.ServerStub;
+using Cyleno.Common.Remoting;
 using Xunit;
 
 namespace CylenoBackup.Tests.Part001
@@ -224,6 +227,17 @@ namespace CylenoBackup.Tests.Part001
             leases.DestroyLease(lease);
             flr.CloseRestoreSession(restore, true, "done");
             Assert.Throws<CAppException>(() => flr.Mount(restore, lease, FilePoint));
+        }
+
+        [Fact]
+        public void Invoker_ReplyWithoutMandatoryOutParam_Fails()
+        {
+            ISession session = CStubServer.Connect("localhost", 19413).OpenSession();
+            var invoker = new CVbSrvInvoker(session.GetRemoteCaller(), new Version(6, 5));
+            CCallSpec callSpec = CCallSpec.Make(new CRemoteObjRef("Management.ISession", session.SessionUID), "get_SessionUID");
+            callSpec.OutSpec.SetNonSerializedParam("rows", typeof(DataTable).FullName);
+            var exc = Assert.Throws<CAppException>(() => invoker.Invoke(callSpec));
+            Assert.Contains("[rows]", exc.Message);
         }
 
         [Fact]
