@@ -83,8 +83,8 @@ namespace CylenoBackup.Tests.Part001
             IVbSrvSession session = Service(19404).OpenSession();
             IVbSrvLicenseService license = session.GetLicenseService();
             Assert.Null(license.GetLicense());
-            license.SetLicense("<License Edition=\"Standard\" Sockets=\"4\"/>");
-            Assert.Equal("<License Edition=\"Standard\" Sockets=\"4\"/>", license.GetLicense());
+            license.SetLicense("opaque licence text");
+            Assert.Equal("opaque licence text", license.GetLicense());
             license.RevokeLicense(new[] { "f0000000-0000-4000-8000-000000000001" });
             Assert.Throws<CAppException>(() => license.RevokeLicense(new[] { "f0000000-0000-4000-8000-000000000001" }));
             license.SetEnterpriseServer(new CVbSrvEntServerInfo(true, "em01", "https://em01:9443"));
