@@ -13,7 +13,10 @@ namespace CylenoBackup.Tests.Common
             Log.NewFileLog(path);
             Log.Message("Value {0}", 42);
             Log.Warning("Braces {0} {1}", "one");
-            string text = File.ReadAllText(path);
+            // Tests of other parts log at the same time: read without keeping them from writing.
+            string text;
+            using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                text = reader.ReadToEnd();
             Assert.Contains("Value 42", text);
             Assert.Contains("Braces {0} {1} one", text);
             Assert.Matches(@"^\[\d\d\.\d\d\.\d{4} ", text);
