@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Cyleno.Backup.Core;
-using Cyleno.Backup.Core.Common;
 using Cyleno.Backup.ProxyProvider;
 
 namespace OffhostValidationTools

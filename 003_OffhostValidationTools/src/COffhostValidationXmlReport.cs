@@ -3,7 +3,6 @@ using System.Xml;
 
 using Cyleno.Backup.Common;
 using Cyleno.Backup.Core;
-using Cyleno.Backup.Core.Common;
 
 namespace OffhostValidationTools
 {

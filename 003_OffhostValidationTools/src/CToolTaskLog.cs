@@ -22,12 +22,12 @@ namespace OffhostValidationTools
 
         public void AddWarning(string title, params object[] args)
         {
-            AppendMessage(ETaskLogRecordStatus.ERecordStatusWarning, title, args);
+            AppendMessage(ETaskLogRecordStatus.EWarning, title, args);
         }
 
         public void AddSucceeded(string title, params object[] args)
         {
-            AppendMessage(ETaskLogRecordStatus.ERecordStatusSuccess, title, args);
+            AppendMessage(ETaskLogRecordStatus.ESuccess, title, args);
         }
 
         public void AddFailed(System.Exception exc)
@@ -35,7 +35,7 @@ namespace OffhostValidationTools
             var message = exc.Message;
             // The exception message is used as a format string with no args, so a message
             // containing braces makes string.Format throw.
-            AppendMessage(ETaskLogRecordStatus.ERecordStatusFailed, message);
+            AppendMessage(ETaskLogRecordStatus.EFailed, message);
         }
 
         private void AppendMessage(ETaskLogRecordStatus status, string title, params object[] args)

@@ -1,10 +1,7 @@
 using Cyleno.Backup.Core;
 using Cyleno.Backup.ProxyProvider;
-using Cyleno.Backup.Core.Exceptions;
-using Cyleno.Backup.Core.Components.HyperV;
 using Cyleno.Backup.Core.Components.TasksFramework;
 using Microsoft.Win32;
-using Cyleno.Backup.Common.Ole;
 using Cyleno.Backup.Common;
 using Cyleno.Backup.Interaction.Management;
 using OffhostValidationTools.Properties;

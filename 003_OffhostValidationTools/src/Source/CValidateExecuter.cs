@@ -1,7 +1,5 @@
 using Cyleno.Backup.Core;
 using Cyleno.Backup.ProxyProvider;
-using Cyleno.Backup.Core.Exceptions;
-using Cyleno.Backup.Core.Components.HyperV;
 using Cyleno.Backup.Core.Components.TasksFramework;
 
 namespace OffhostValidationTools.Source

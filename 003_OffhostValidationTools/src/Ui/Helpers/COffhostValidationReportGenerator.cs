@@ -7,7 +7,6 @@ using System.Xml;
 
 using OffhostValidationTools.Properties;
 using Cyleno.Backup.Common;
-using Cyleno.Backup.Core.Common;
 using Cyleno.Backup.Core.Components.Reports;
 
 namespace OffhostValidationTools.Ui.Helpers

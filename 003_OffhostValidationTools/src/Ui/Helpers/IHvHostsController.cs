@@ -2,11 +2,9 @@ using System.Windows.Forms;
 using Cyleno.Backup.Core;
 using Cyleno.Backup.Core.Infrastructure;
 using Cyleno.Backup.Model;
-using Cyleno.Backup.UI.Controls.Abstract;
 using Cyleno.Backup.UI;
 using System;
 using System.Linq;
-using Cyleno.Backup.UI.Tasks;
 
 namespace OffhostValidationTools.Ui.Helpers
 {

@@ -2,8 +2,6 @@ using System.Windows.Forms;
 using Cyleno.Backup.Core;
 using Cyleno.Backup.Core.Infrastructure;
 using Cyleno.Backup.UI;
-using Cyleno.Backup.UI.Controls.Abstract;
-using Cyleno.Backup.UI.Tasks;
 
 namespace OffhostValidationTools.Ui.Helpers
 {

@@ -8,7 +8,6 @@ using OffhostValidationTools.Ui.Wizard.Pages;
 using Cyleno.Backup.Common;
 using Cyleno.Backup.Common.Wizard;
 using Cyleno.Backup.Core;
-using Cyleno.Backup.Core.Components.Sessions;
 using Cyleno.Backup.UI.Common;
 
 #endregion

@@ -10,7 +10,6 @@ using Cyleno.Backup.Common;
 using Cyleno.Backup.Interaction.Management;
 using Cyleno.Backup.UI;
 using Cyleno.Backup.UI.Common;
-using Cyleno.Backup.UI.Reports.Helpers;
 
 namespace OffhostValidationTools.Ui.Wizard.Pages
 {

@@ -1,0 +1,32 @@
+// Stand-in: the Hyper-V options of a host in the backup configuration database (inventory attributes MgmtPort, User).
+using System.Xml;
+using Cyleno.Backup.Common;
+
+namespace Cyleno.Backup.Core
+{
+    public class CHvDbHost
+    {
+        private readonly XmlElement _node;
+
+        public CHvDbHost(CHostInfo info)
+        {
+            _node = CInventory.FindHost(info.Name);
+        }
+
+        internal string Name { get { return _node.GetAttribute("Name"); } }
+
+        public CHvIntegrationOptions HvIntegrationOptions
+        {
+            get
+            {
+                string port = _node.GetAttribute("MgmtPort");
+                return new CHvIntegrationOptions(port.Length > 0 ? int.Parse(port) : CHvIntegrationOptions.DefaultMgmtPort);
+            }
+        }
+
+        public CCredentials GetConnectionCredentials()
+        {
+            return CInventory.Creds(_node);
+        }
+    }
+}

@@ -1,0 +1,41 @@
+// Stand-in: a connection to the Cyleno Hyper-V integration service of a host (the inventory host; its MgmtPort).
+using System;
+using System.Xml;
+using Cyleno.Backup.Common;
+using Cyleno.Backup.Core;
+
+namespace Cyleno.Backup.ProxyProvider
+{
+    public class CCylenoHvIntegrator : IDisposable
+    {
+        private readonly XmlElement _host;
+
+        private CCylenoHvIntegrator(XmlElement host)
+        {
+            _host = host;
+        }
+
+        public static CCylenoHvIntegrator Connect(string host, string[] connPoints, int port, CCredentials creds)
+        {
+            XmlElement node = CInventory.Connect(host);
+            string mgmtPort = node.GetAttribute("MgmtPort");
+            if (port != (mgmtPort.Length > 0 ? int.Parse(mgmtPort) : CHvIntegrationOptions.DefaultMgmtPort))
+                throw ExceptionFactory.Create("Failed to connect to the integration service on '{0}:{1}'. The connection was refused.", host, port);
+            return new CCylenoHvIntegrator(node);
+        }
+
+        public CCylenoHvOffhostVss CreateOffhostVss()
+        {
+            return new CCylenoHvOffhostVss(_host);
+        }
+
+        public CCylenoHvVssInfoCollector CreateVssInfoCollector()
+        {
+            return new CCylenoHvVssInfoCollector(_host);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
