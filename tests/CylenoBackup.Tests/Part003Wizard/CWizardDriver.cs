@@ -67,6 +67,7 @@ namespace CylenoBackup.Tests.Part003Wizard
                 starter.Dispose();
                 Environment.SetEnvironmentVariable("CYLENO_HV_INVENTORY", null);
                 Environment.SetEnvironmentVariable("TEMP", oldTemp);
+                Directory.Delete(driver.Dir, true);
             }
             if (failure != null)
                 ExceptionDispatchInfo.Capture(failure).Throw();
