@@ -63,16 +63,17 @@ namespace Cyleno.Backup.UI
         private static Bitmap Draw(int index, int size)
         {
             Bitmap bmp = new Bitmap(size, size);
+            float u = size / 16f;
             using (Graphics g = Graphics.FromImage(bmp))
+            using (Pen pen = new Pen(Color.White, 2 * u))
             {
                 g.SmoothingMode = SmoothingMode.AntiAlias;
-                float u = size / 16f;
                 RectangleF dot = new RectangleF(u, u, 14 * u, 14 * u);
                 switch (index)
                 {
                     case Success:
                         g.FillEllipse(Brushes.ForestGreen, dot);
-                        g.DrawLines(new Pen(Color.White, 2 * u), new[] { new PointF(4 * u, 8 * u), new PointF(7 * u, 11 * u), new PointF(12 * u, 5 * u) });
+                        g.DrawLines(pen, new[] { new PointF(4 * u, 8 * u), new PointF(7 * u, 11 * u), new PointF(12 * u, 5 * u) });
                         break;
                     case Warning:
                         g.FillPolygon(Brushes.Gold, new[] { new PointF(8 * u, u), new PointF(15 * u, 15 * u), new PointF(u, 15 * u) });
@@ -81,13 +82,12 @@ namespace Cyleno.Backup.UI
                         break;
                     case Error:
                         g.FillEllipse(Brushes.Firebrick, dot);
-                        Pen cross = new Pen(Color.White, 2 * u);
-                        g.DrawLine(cross, 5 * u, 5 * u, 11 * u, 11 * u);
-                        g.DrawLine(cross, 11 * u, 5 * u, 5 * u, 11 * u);
+                        g.DrawLine(pen, 5 * u, 5 * u, 11 * u, 11 * u);
+                        g.DrawLine(pen, 11 * u, 5 * u, 5 * u, 11 * u);
                         break;
                     case InProgress:
                         g.FillEllipse(Brushes.RoyalBlue, dot);
-                        g.DrawLines(new Pen(Color.White, 2 * u), new[] { new PointF(8 * u, 4 * u), new PointF(8 * u, 8 * u), new PointF(11 * u, 10 * u) });
+                        g.DrawLines(pen, new[] { new PointF(8 * u, 4 * u), new PointF(8 * u, 8 * u), new PointF(11 * u, 10 * u) });
                         break;
                     case Host:
                         g.FillRectangle(Brushes.SteelBlue, 2 * u, 2 * u, 12 * u, 9 * u);
