@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using Cyleno.Backup.Common.UI.Controls;
 
 namespace Cyleno.Backup.UI
 {
@@ -18,7 +19,11 @@ namespace Cyleno.Backup.UI
 
         public void Dispose()
         {
-            _listView.EndUpdate();
+            ListViewEx listViewEx = _listView as ListViewEx;
+            if (listViewEx != null)
+                listViewEx.EndUpdateAndShow();
+            else
+                _listView.EndUpdate();
         }
     }
 }

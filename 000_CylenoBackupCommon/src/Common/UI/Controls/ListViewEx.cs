@@ -14,6 +14,7 @@ namespace Cyleno.Backup.Common.UI.Controls
         private readonly Dictionary<int, Type> _comparerTypes = new Dictionary<int, Type>();
         private int _sortColumn = -1;
         private bool _ascending = true;
+        private int _visibleIndex = -1;
 
         /// <summary>
         /// <paramref name="comparerType"/> is an <see cref="IComparer"/> of list items with a
@@ -22,6 +23,24 @@ namespace Cyleno.Backup.Common.UI.Controls
         public void SetColumnComparerType(int column, Type comparerType)
         {
             _comparerTypes[column] = comparerType;
+        }
+
+        /// <summary>
+        /// Mono ignores this while updates are held (BeginUpdate), so the index is kept and brought
+        /// into view again by <see cref="EndUpdateAndShow"/>.
+        /// </summary>
+        public new void EnsureVisible(int index)
+        {
+            _visibleIndex = index;
+            base.EnsureVisible(index);
+        }
+
+        internal void EndUpdateAndShow()
+        {
+            EndUpdate();
+            if (_visibleIndex >= 0 && _visibleIndex < Items.Count)
+                base.EnsureVisible(_visibleIndex);
+            _visibleIndex = -1;
         }
 
         protected override void OnColumnClick(ColumnClickEventArgs e)
