@@ -5,6 +5,7 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
+using Cyleno.Backup.Common;
 using Cyleno.Common.Remoting;
 
 namespace Cyleno.Backup.ServerStub
@@ -35,10 +36,10 @@ namespace Cyleno.Backup.ServerStub
         {
             DataTable table;
             if (!Server.Tables.TryGetValue(tableName, out table))
-                throw Error("Table [{0}] is not found.", tableName);
+                throw ExceptionFactory.Create("Table [{0}] is not found.", tableName);
             foreach (string field in fields.Concat(computeFields))
                 if (!table.Columns.Contains(field) || (table.Columns[field].Expression.Length > 0) != computeFields.Contains(field))
-                    throw Error("Table [{0}] has no {1} column [{2}].", tableName, computeFields.Contains(field) ? "computed" : "stored", field);
+                    throw ExceptionFactory.Create("Table [{0}] has no {1} column [{2}].", tableName, computeFields.Contains(field) ? "computed" : "stored", field);
             return Server.Register("Management.IDbTableExporter", new CTableExporterObject(Session, table, fields.Concat(computeFields).ToArray(), startUsn, endUsn));
         }
 

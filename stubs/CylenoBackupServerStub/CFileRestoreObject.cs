@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Xml.Linq;
+using Cyleno.Backup.Common;
 using Cyleno.Backup.Model;
 
 namespace Cyleno.Backup.ServerStub
@@ -41,9 +42,9 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement session = RestoreSession(restoreSessionId);
             if ((Guid)Lease(leaseId).Attribute("SessionId") != restoreSessionId)
-                throw Error("Lease [{0}] is not one of restore session [{1}].", leaseId, restoreSessionId);
+                throw ExceptionFactory.Create("Lease [{0}] is not one of restore session [{1}].", leaseId, restoreSessionId);
             if (session.Attribute("MountPoint") != null)
-                throw Error("Restore session [{0}] has a mount already.", restoreSessionId);
+                throw ExceptionFactory.Create("Restore session [{0}] has a mount already.", restoreSessionId);
             string mountPoint = Path.Combine(Path.GetTempPath(), "cyleno-flr", restoreSessionId.ToString("N"));
             foreach (XElement file in RestorePoint(oibId).Elements("File"))
             {
@@ -60,7 +61,7 @@ namespace Cyleno.Backup.ServerStub
             XElement session = RestoreSession(restoreSessionId);
             string mountPoint = (string)session.Attribute("MountPoint");
             if (mountPoint == null)
-                throw Error("Restore session [{0}] has nothing mounted.", restoreSessionId);
+                throw ExceptionFactory.Create("Restore session [{0}] has nothing mounted.", restoreSessionId);
             if (Directory.Exists(mountPoint))
                 Directory.Delete(mountPoint, true);
             session.SetAttributeValue("MountPoint", null);
@@ -73,7 +74,7 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement session = RestoreSession(restoreSessionId);
             if (session.Attribute("AgentPort") != null)
-                throw Error("The agent of restore session [{0}] runs already.", restoreSessionId);
+                throw ExceptionFactory.Create("The agent of restore session [{0}] runs already.", restoreSessionId);
             var secret = new byte[12];
             using (RandomNumberGenerator random = RandomNumberGenerator.Create())
                 random.GetBytes(secret);
@@ -88,7 +89,7 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement session = RestoreSession(restoreSessionId);
             if (session.Attribute("AgentPort") == null)
-                throw Error("Restore session [{0}] has no agent running.", restoreSessionId);
+                throw ExceptionFactory.Create("Restore session [{0}] has no agent running.", restoreSessionId);
             session.SetAttributeValue("AgentPort", null);
         }
 
@@ -117,7 +118,7 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement job = Data.Elements("RestoreJob").FirstOrDefault(j => (Guid)j.Attribute("Id") == restoreSessionId);
             if (job == null)
-                throw Error("Restore job [{0}] is not found.", restoreSessionId);
+                throw ExceptionFactory.Create("Restore job [{0}] is not found.", restoreSessionId);
             XElement[] log = job.Elements("Log").Where(l => (long)l.Attribute("Usn") > logUsn).ToArray();
             XElement[] fileLog = job.Elements("FileLog").Where(l => (long)l.Attribute("Usn") > fileLogUsn).ToArray();
             return new CFLRJobInfo
@@ -173,11 +174,11 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement lease = Data.Elements("Lease").FirstOrDefault(l => (Guid)l.Attribute("Id") == leaseId);
             if (lease == null)
-                throw Error("Lease [{0}] is not found.", leaseId);
+                throw ExceptionFactory.Create("Lease [{0}] is not found.", leaseId);
             if ((DateTime)lease.Attribute("Expires") < DateTime.UtcNow)
             {
                 lease.Remove();
-                throw Error("Lease [{0}] has expired.", leaseId);
+                throw ExceptionFactory.Create("Lease [{0}] has expired.", leaseId);
             }
             return lease;
         }
@@ -186,7 +187,7 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement session = Data.Elements("RestoreSession").FirstOrDefault(s => (Guid)s.Attribute("Id") == id);
             if (session == null || (string)session.Attribute("State") != "Open")
-                throw Error("Restore session [{0}] is not open.", id);
+                throw ExceptionFactory.Create("Restore session [{0}] is not open.", id);
             return session;
         }
 
@@ -194,7 +195,7 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement point = Data.Elements("RestorePoint").FirstOrDefault(rp => (Guid)rp.Attribute("Id") == id);
             if (point == null)
-                throw Error("Restore point [{0}] is not found.", id);
+                throw ExceptionFactory.Create("Restore point [{0}] is not found.", id);
             return point;
         }
     }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
+using Cyleno.Backup.Common;
 using Cyleno.Backup.Model;
 
 namespace Cyleno.Backup.ServerStub
@@ -18,7 +19,7 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement view = Data.Elements("View").FirstOrDefault(v => (long)v.Attribute("Type") == viewType);
             if (view == null)
-                throw Error("View type [{0}] is not known.", viewType);
+                throw ExceptionFactory.Create("View type [{0}] is not known.", viewType);
             var viewId = Guid.NewGuid();
             _views.Add(viewId, view);
             return viewId;
@@ -36,7 +37,7 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement root = rootObjId == null ? View(viewId) : View(viewId).Descendants("Entity").FirstOrDefault(e => (string)e.Attribute("Id") == rootObjId);
             if (root == null)
-                throw Error("Object [{0}] is not found in view [{1}].", rootObjId, viewId);
+                throw ExceptionFactory.Create("Object [{0}] is not found in view [{1}].", rootObjId, viewId);
             return Serial(root.Elements("Entity"));
         }
 
@@ -53,7 +54,7 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement view;
             if (!_views.TryGetValue(viewId, out view))
-                throw Error("View [{0}] is not open.", viewId);
+                throw ExceptionFactory.Create("View [{0}] is not open.", viewId);
             return view;
         }
 

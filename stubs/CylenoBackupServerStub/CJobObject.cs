@@ -30,7 +30,7 @@ namespace Cyleno.Backup.ServerStub
             XElement job = Job(jobId);
             XElement last = job.Elements("Session").LastOrDefault();
             if (last == null || (string)last.Attribute("State") != "Failed")
-                throw Error("The last session of job [{0}] has not failed.", (string)job.Attribute("Name"));
+                throw ExceptionFactory.Create("The last session of job [{0}] has not failed.", (string)job.Attribute("Name"));
             return StartSession(job, "Retry", (int)last.Attribute("Retry") + 1);
         }
 
@@ -39,7 +39,7 @@ namespace Cyleno.Backup.ServerStub
             XElement job = Job(jobId);
             List<XElement> running = job.Elements("Session").Where(s => (string)s.Attribute("State") == Working).ToList();
             if (running.Count == 0)
-                throw Error("Job [{0}] is not running.", (string)job.Attribute("Name"));
+                throw ExceptionFactory.Create("Job [{0}] is not running.", (string)job.Attribute("Name"));
             running.ForEach(Stop);
         }
 
@@ -54,7 +54,7 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement job = Job(jobId);
             if (!RestorePoints(jobId).Any(rp => (DateTime)rp.Attribute("Time") <= backupDate.ToUniversalTime()))
-                throw Error("Job [{0}] has no restore point made by {1}.", (string)job.Attribute("Name"), backupDate);
+                throw ExceptionFactory.Create("Job [{0}] has no restore point made by {1}.", (string)job.Attribute("Name"), backupDate);
             return StartSession(job, "Drv", 0);
         }
 
@@ -69,9 +69,9 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement session = JobSession(sessionId, "Drv");
             if ((Guid)session.Parent.Attribute("Id") != jobId || (string)session.Attribute("State") != Working)
-                throw Error("Session [{0}] is no running verification of job [{1}].", sessionId, jobId);
+                throw ExceptionFactory.Create("Session [{0}] is no running verification of job [{1}].", sessionId, jobId);
             if (!RestorePoints(jobId).Any(rp => (Guid)rp.Attribute("Id") == oibId))
-                throw Error("Restore point [{0}] is not one of job [{1}].", oibId, jobId);
+                throw ExceptionFactory.Create("Restore point [{0}] is not one of job [{1}].", oibId, jobId);
             var taskId = Guid.NewGuid();
             session.Add(new XElement("Task", new XAttribute("Id", taskId), new XAttribute("OibId", oibId), new XAttribute("State", Working),
                 new XAttribute("PowerOffVmOnFail", powerOffVmOnFail), new XAttribute("TroubleshootMode", troubleshootMode)));
@@ -82,7 +82,7 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement task = Data.Elements("Job").Elements("Session").Elements("Task").FirstOrDefault(t => (Guid)t.Attribute("Id") == taskSessionId);
             if (task == null)
-                throw Error("Verification task [{0}] is not found.", taskSessionId);
+                throw ExceptionFactory.Create("Verification task [{0}] is not found.", taskSessionId);
             Stop(task);
         }
 
@@ -164,16 +164,16 @@ namespace Cyleno.Backup.ServerStub
         private void CheckJobInfo(CDbBackupJobInfo info, XElement job)
         {
             if (Data.Elements("Job").Any(j => j != job && (string)j.Attribute("Name") == info.Name))
-                throw Error("A job named [{0}] already exists.", info.Name);
+                throw ExceptionFactory.Create("A job named [{0}] already exists.", info.Name);
             if (!Names("Repository").ContainsKey(info.RepositoryId))
-                throw Error("Repository [{0}] is not found.", info.RepositoryId);
+                throw ExceptionFactory.Create("Repository [{0}] is not found.", info.RepositoryId);
         }
 
         private XElement Job(Guid jobId)
         {
             XElement job = Data.Elements("Job").FirstOrDefault(j => (Guid)j.Attribute("Id") == jobId);
             if (job == null)
-                throw Error("Job [{0}] is not found.", jobId);
+                throw ExceptionFactory.Create("Job [{0}] is not found.", jobId);
             return job;
         }
 
@@ -181,9 +181,9 @@ namespace Cyleno.Backup.ServerStub
         {
             XElement session = Data.Elements("Job").Elements("Session").FirstOrDefault(s => (Guid)s.Attribute("Id") == sessionId);
             if (session == null)
-                throw Error("Session [{0}] is not found.", sessionId);
+                throw ExceptionFactory.Create("Session [{0}] is not found.", sessionId);
             if (kind != null && (string)session.Attribute("Kind") != kind)
-                throw Error("Session [{0}] is no {1} session.", sessionId, kind);
+                throw ExceptionFactory.Create("Session [{0}] is no {1} session.", sessionId, kind);
             return session;
         }
 
@@ -195,7 +195,7 @@ namespace Cyleno.Backup.ServerStub
         private Guid StartSession(XElement job, string kind, int retry)
         {
             if (job.Elements("Session").Any(s => (string)s.Attribute("State") == Working))
-                throw Error("Job [{0}] is already running.", (string)job.Attribute("Name"));
+                throw ExceptionFactory.Create("Job [{0}] is already running.", (string)job.Attribute("Name"));
             var sessionId = Guid.NewGuid();
             job.Add(new XElement("Session", new XAttribute("Id", sessionId), new XAttribute("Kind", kind), new XAttribute("State", Working),
                 new XAttribute("Retry", retry), new XAttribute("Start", DateTime.UtcNow)));
@@ -205,7 +205,7 @@ namespace Cyleno.Backup.ServerStub
         private static void Stop(XElement session)
         {
             if ((string)session.Attribute("State") != Working)
-                throw Error("[{0}] is not running.", (Guid)session.Attribute("Id"));
+                throw ExceptionFactory.Create("[{0}] is not running.", (Guid)session.Attribute("Id"));
             session.SetAttributeValue("State", "Stopped");
             session.SetAttributeValue("End", DateTime.UtcNow);
         }

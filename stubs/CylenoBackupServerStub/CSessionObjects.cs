@@ -118,7 +118,7 @@ namespace Cyleno.Backup.ServerStub
             {
                 XElement host = License.Elements("Host").FirstOrDefault(h => string.Equals((string)h.Attribute("Uid"), uid, StringComparison.OrdinalIgnoreCase));
                 if (host == null)
-                    throw Error("Host [{0}] holds no licence.", uid);
+                    throw ExceptionFactory.Create("Host [{0}] holds no licence.", uid);
                 host.Remove();
             }
         }

@@ -246,10 +246,5 @@ namespace Cyleno.Backup.ServerStub
         internal CStubServer Server { get { return Session.Server; } }
 
         internal XElement Data { get { return Server.Data; } }
-
-        internal static Exception Error(string format, params object[] args)
-        {
-            return ExceptionFactory.Create(format, args);
-        }
     }
 }
