@@ -9,13 +9,10 @@ namespace Cyleno.Backup.Interaction.Management.Client
     {
         public CConnection(string conName, string hostName, int hostPort, NetworkCredential creds)
         {
-            Name = conName;
             HostName = hostName;
             HostPort = hostPort;
             Credentials = creds;
         }
-
-        public string Name { get; private set; }
 
         public string HostName { get; private set; }
 
