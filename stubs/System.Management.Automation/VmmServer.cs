@@ -23,11 +23,12 @@ namespace ScvmmStandIn
         }
 
         public string ProductVersion { get; }
-        public bool IsConnected { get; private set; } = true;
 
+        /// <summary>
+        /// Ends the connection; the stand-in keeps no connection state.
+        /// </summary>
         public void Disconnect()
         {
-            IsConnected = false;
         }
     }
 
