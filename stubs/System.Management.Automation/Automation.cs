@@ -16,7 +16,7 @@ namespace System.Management.Automation
 
         public PSObject(object obj)
         {
-            BaseObject = obj is PSObject ps ? ps.BaseObject : obj;
+            BaseObject = obj;
         }
 
         public object BaseObject { get; }
