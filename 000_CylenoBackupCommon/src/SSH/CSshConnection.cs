@@ -64,10 +64,11 @@ namespace Cyleno.Backup.SSH
             return new ShellStream(_client);
         }
 
+        /// <summary>
+        /// Disconnects (SshClient.Dispose does).
+        /// </summary>
         public void Dispose()
         {
-            if (_client.IsConnected)
-                _client.Disconnect();
             _client.Dispose();
         }
     }

@@ -70,11 +70,12 @@ namespace Cyleno.Backup.SSH
                 _stream.Close();
         }
 
+        /// <summary>
+        /// Same as <see cref="Close"/>, which disposes the shell channel.
+        /// </summary>
         public void Dispose()
         {
             Close();
-            if (null != _stream)
-                _stream.Dispose();
         }
 
         private Renci.SshNet.ShellStream Stream
