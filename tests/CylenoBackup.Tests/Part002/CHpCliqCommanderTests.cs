@@ -102,12 +102,18 @@ namespace CylenoBackup.Tests.Part002
             }
             using (CHpCliqCommander cliq = Connect())
             {
-                CHpSnapshotInfo info = cliq.GetSnapshotInfo(snapshot, Cluster);
-                Assert.True(info.IsClonePoint && info.ApplicationManaged);
-                Assert.Equal(new[] { clone }, info.EnumRestoreClones().Select(v => v.Name).ToArray());
-
-                cliq.DeleteVolume(clone);
-                cliq.DeleteSnapshot(snapshot);
+                try
+                {
+                    CHpSnapshotInfo info = cliq.GetSnapshotInfo(snapshot, Cluster);
+                    Assert.True(info.IsClonePoint && info.ApplicationManaged);
+                    Assert.Equal(new[] { clone }, info.EnumRestoreClones().Select(v => v.Name).ToArray());
+                }
+                finally
+                {
+                    // Also after a failed check: a clone left in the stand-in's state would be a restore clone in every later run.
+                    cliq.DeleteVolume(clone);
+                    cliq.DeleteSnapshot(snapshot);
+                }
                 Assert.False(cliq.IsSnapshotExist(snapshot));
                 CHpCliqException ex = Assert.Throws<CHpCliqException>(() => cliq.DeleteSnapshot(snapshot));
                 Assert.Equal(EHpCliqErrorCode.CliqObjectNotFound, ex.ErrorCode);
