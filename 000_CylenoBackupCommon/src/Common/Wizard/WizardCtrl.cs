@@ -97,6 +97,7 @@ namespace Cyleno.Backup.Common.Wizard
         private readonly Button _btnNext = new Button();
         private readonly Button _btnFinish = new Button();
         private readonly Button _btnCancel = new Button();
+        private readonly Font _boldFont;
 
         private int _index;
         private bool _blocked;
@@ -109,9 +110,10 @@ namespace Cyleno.Backup.Common.Wizard
         public WizardCtrl()
         {
             _pages = new WizardPageCollection(this);
+            _boldFont = new Font(Font, FontStyle.Bold);
 
             Panel header = new Panel { Dock = DockStyle.Top, Height = 58, BackColor = Color.White };
-            _lblTitle.Font = new Font(Font, FontStyle.Bold);
+            _lblTitle.Font = _boldFont;
             _lblTitle.SetBounds(12, 10, 560, 16);
             _lblDescription.SetBounds(24, 30, 540, 26);
             _pbHeader.Dock = DockStyle.Right;
@@ -282,7 +284,7 @@ namespace Cyleno.Backup.Common.Wizard
                 Label step = new Label { Text = _pages[i].Title, AutoEllipsis = true };
                 step.SetBounds(12, 14 + i * 24, _steps.Width - 16, 18);
                 if (i == _index)
-                    step.Font = new Font(Font, FontStyle.Bold);
+                    step.Font = _boldFont;
                 _steps.Controls.Add(step);
             }
 
