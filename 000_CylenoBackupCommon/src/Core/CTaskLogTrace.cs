@@ -15,18 +15,17 @@ namespace Cyleno.Backup.Core
         private readonly CTaskLog _taskLog;
         private readonly ulong _recordId;
         private ETaskLogRecordStatus _status = ETaskLogRecordStatus.EInProgress;
-        private string _description = string.Empty;
 
         public CTaskLogTrace(CTaskLog taskLog, string format, params object[] args)
         {
             _taskLog = taskLog;
-            _recordId = taskLog.AppendMessage(_status, format.FormatSafeObjects(args), _description);
+            _recordId = taskLog.AppendMessage(_status, format.FormatSafeObjects(args), string.Empty);
         }
 
         public void Ok()
         {
             if (_status == ETaskLogRecordStatus.EInProgress)
-                Set(ETaskLogRecordStatus.ESuccess, _description);
+                Set(ETaskLogRecordStatus.ESuccess, string.Empty);
         }
 
         public void Warning(string message)
@@ -48,7 +47,6 @@ namespace Cyleno.Backup.Core
         private void Set(ETaskLogRecordStatus status, string description)
         {
             _status = status;
-            _description = description;
             _taskLog.UpdateRecord(_recordId, status, description);
         }
     }
