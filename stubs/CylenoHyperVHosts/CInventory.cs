@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Xml;
 using Cyleno.Backup.Common;
+using Cyleno.Backup.Core;
 
 namespace Cyleno.Backup
 {
@@ -55,6 +56,15 @@ namespace Cyleno.Backup
         internal static string HostDir(string name)
         {
             return Path.Combine(Path.Combine(Path.GetTempPath(), "CylenoHvHosts"), name);
+        }
+
+        /// <summary>
+        /// The port of the host's integration service.
+        /// </summary>
+        internal static int MgmtPort(XmlElement host)
+        {
+            string port = host.GetAttribute("MgmtPort");
+            return port.Length > 0 ? int.Parse(port) : CHvIntegrationOptions.DefaultMgmtPort;
         }
 
         internal static CCredentials Creds(XmlElement host)

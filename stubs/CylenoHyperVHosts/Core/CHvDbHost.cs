@@ -17,11 +17,7 @@ namespace Cyleno.Backup.Core
 
         public CHvIntegrationOptions HvIntegrationOptions
         {
-            get
-            {
-                string port = _node.GetAttribute("MgmtPort");
-                return new CHvIntegrationOptions(port.Length > 0 ? int.Parse(port) : CHvIntegrationOptions.DefaultMgmtPort);
-            }
+            get { return new CHvIntegrationOptions(CInventory.MgmtPort(_node)); }
         }
 
         public CCredentials GetConnectionCredentials()

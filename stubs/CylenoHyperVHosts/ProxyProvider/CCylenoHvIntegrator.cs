@@ -2,7 +2,6 @@
 using System;
 using System.Xml;
 using Cyleno.Backup.Common;
-using Cyleno.Backup.Core;
 
 namespace Cyleno.Backup.ProxyProvider
 {
@@ -18,8 +17,7 @@ namespace Cyleno.Backup.ProxyProvider
         public static CCylenoHvIntegrator Connect(string host, string[] connPoints, int port, CCredentials creds)
         {
             XmlElement node = CInventory.Connect(host);
-            string mgmtPort = node.GetAttribute("MgmtPort");
-            if (port != (mgmtPort.Length > 0 ? int.Parse(mgmtPort) : CHvIntegrationOptions.DefaultMgmtPort))
+            if (port != CInventory.MgmtPort(node))
                 throw ExceptionFactory.Create("Failed to connect to the integration service on '{0}:{1}'. The connection was refused.", host, port);
             return new CCylenoHvIntegrator(node);
         }
