@@ -7,16 +7,16 @@ namespace Cyleno.Backup.Common
     /// </summary>
     public class Set<T>
     {
-        private readonly Dictionary<T, bool> _items = new Dictionary<T, bool>();
+        private readonly HashSet<T> _items = new HashSet<T>();
 
         public bool Exist(T item)
         {
-            return _items.ContainsKey(item);
+            return _items.Contains(item);
         }
 
         public void Add(T item)
         {
-            _items[item] = true;
+            _items.Add(item);
         }
     }
 }
