@@ -26,7 +26,8 @@ namespace Cyleno.Backup.ProxyProvider
 
         public CInvokeOutputArg Call(string method, CInvokeInputArg arg)
         {
-            CInvokeOutputArg request = new CInvokeOutputArg(arg.Serialize());
+            string call = arg.Serialize();
+            CInvokeOutputArg request = new CInvokeOutputArg(call);
             CInvokeInputArg response = new CInvokeInputArg();
             switch (method)
             {
@@ -34,7 +35,7 @@ namespace Cyleno.Backup.ProxyProvider
                     response.SetGuid("ToolId", StartTool(request.GetString("ExePath"), request.GetString("LogName")));
                     break;
                 case "SendCommandOutOfProcTool":
-                    return SendCommand(request.GetGuid("ToolId"), arg.Serialize());
+                    return SendCommand(request.GetGuid("ToolId"), call);
                 case "StopOutOfProcTool":
                     response.SetBool("IsTimeoutExpired", StopTool(request.GetGuid("ToolId"), request.GetInt32("StopTimeout")));
                     break;
