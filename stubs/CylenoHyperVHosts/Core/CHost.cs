@@ -8,7 +8,7 @@ namespace Cyleno.Backup.Core
     {
         private readonly XmlElement _node;
 
-        private CHost(XmlElement node)
+        internal CHost(XmlElement node)
         {
             _node = node;
         }

@@ -15,7 +15,7 @@ namespace Cyleno.Backup.Core.Infrastructure
             foreach (XmlElement node in CInventory.Load().SelectNodes("Host[not(@Role='Proxy')]"))
             {
                 string id = node.GetAttribute("Id");
-                hosts.Add(new CHvHostItem(id.Length > 0 ? id : node.GetAttribute("Name"), CHost.Get(node.GetAttribute("Name"))));
+                hosts.Add(new CHvHostItem(id.Length > 0 ? id : node.GetAttribute("Name"), new CHost(node)));
             }
             return hosts.ToArray();
         }
