@@ -48,11 +48,18 @@ namespace ScvmmStandIn
                 host.HostCluster = host.ClusterName == null ? null : Find(Clusters, c => c.Name == host.ClusterName, host.ClusterName);
                 host.HostCluster?.Nodes.Add(host);
                 host.OperatingSystem = host.OperatingSystem ?? OperatingSystem.None;
+                // XmlSerializer leaves an array null when the file has no element for it; SCVMM answers an empty one.
+                host.VMPaths = host.VMPaths ?? new string[0];
+                host.Disks = host.Disks ?? new HostDisk[0];
+                host.DiskVolumes = host.DiskVolumes ?? new HostVolume[0];
+                foreach (HostVolume volume in host.DiskVolumes)
+                    volume.MountPoints = volume.MountPoints ?? new string[0];
             }
             foreach (VM vm in VMs)
             {
                 vm.VMHost = Find(Hosts, h => h.Name == vm.HostName, vm.HostName);
                 vm.OperatingSystem = vm.OperatingSystem ?? OperatingSystem.None;
+                vm.VirtualDiskDrives = vm.VirtualDiskDrives ?? new VirtualDiskDrive[0];
             }
         }
 
@@ -130,7 +137,7 @@ namespace ScvmmStandIn
         [XmlAttribute] public string OwnerSid { get; set; }
         [XmlAttribute("Host")] public string HostName { get; set; }
         public OperatingSystem OperatingSystem { get; set; }
-        [XmlElement("Drive")] public VirtualDiskDrive[] VirtualDiskDrives { get; set; } = new VirtualDiskDrive[0];
+        [XmlElement("Drive")] public VirtualDiskDrive[] VirtualDiskDrives { get; set; }
         [XmlIgnore] public Host VMHost { get; set; }
         [XmlIgnore] public Guid HostId { get { return VMHost.ID; } }
         [XmlIgnore] public string HostGroupPath { get { return VMHost.VMHostGroup.Path; } }

@@ -141,7 +141,7 @@ namespace ScvmmStandIn
         {
             string pattern = Regex.Escape(template)
                 .Replace(@"\{S}", "(?<S>[^\"]*)").Replace(@"\{H}", "(?<H>[^\"]*)").Replace(@"\{V}", "(?<V>[^']*)")
-                .Replace(@"\{G}", "(?<G>[0-9a-fA-F-]{36})").Replace(@"\{P}", "'(?<P>(?:[^']|'')*)'").Replace(@"\{X}", @"(?<X>\w+(\.\w+)*)");
+                .Replace(@"\{G}", "(?<G>[0-9a-fA-F-]{36})").Replace(@"\{P}", "'(?<P>(?:[^'\u2018-\u201B]|['\u2018-\u201B]{2})*)'").Replace(@"\{X}", @"(?<X>\w+(\.\w+)*)");
             _scripts.Add(Tuple.Create(new Regex("^" + pattern + "$"), answer));
         }
 
@@ -163,9 +163,12 @@ namespace ScvmmStandIn
             return Same(Property(item, "ID"), match.Groups["G"].Value);
         }
 
+        /// <summary>
+        /// The text of a single-quoted PowerShell string: a pair of quote characters (' or U+2018..U+201B) stands for its second one.
+        /// </summary>
         private static string PathOf(Match match)
         {
-            return match.Groups["P"].Value.Replace("''", "'");
+            return Regex.Replace(match.Groups["P"].Value, "['\u2018-\u201B](['\u2018-\u201B])", "$1");
         }
 
         /// <summary>
