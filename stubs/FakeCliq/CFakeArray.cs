@@ -58,10 +58,10 @@ namespace Cyleno.Stubs.FakeCliq
                     return true;
                 case "assignvolume":
                     XmlElement byIqn = Elements("/san/server").FirstOrDefault(s => s.GetAttribute("iqn") == Param("initiator"));
-                    Assign(VolumeOrSnapshot(Param("volumeName")), byIqn == null ? Param("initiator") : byIqn.GetAttribute("authGroup"));
+                    Assign(VolumeOrSnapshot(Param("volumeName")), byIqn == null ? Param("initiator") : byIqn.GetAttribute("authGroup"), Optional("accessRights") ?? "rw");
                     return true;
                 case "assignvolumetoserver":
-                    Assign(VolumeOrSnapshot(Param("volumeName")), ServerAuthGroup());
+                    Assign(VolumeOrSnapshot(Param("volumeName")), ServerAuthGroup(), "rw");
                     return true;
                 case "unassignvolumetoserver":
                     Unassign(VolumeOrSnapshot(Param("volumeName")), ServerAuthGroup());
@@ -130,13 +130,13 @@ namespace Cyleno.Stubs.FakeCliq
             snap.ParentNode.RemoveChild(snap);
         }
 
-        private static void Assign(XmlElement lun, string authGroup)
+        private static void Assign(XmlElement lun, string authGroup, string access)
         {
             if (lun.ChildNodes.OfType<XmlElement>().Any(p => p.Name == "permission" && p.GetAttribute("authGroup") == authGroup))
                 return;
             XmlElement perm = (XmlElement)lun.AppendChild(lun.OwnerDocument.CreateElement("permission"));
             perm.SetAttribute("authGroup", authGroup);
-            perm.SetAttribute("access", "rw");
+            perm.SetAttribute("access", access);
         }
 
         private static void Unassign(XmlElement lun, string authGroup)
