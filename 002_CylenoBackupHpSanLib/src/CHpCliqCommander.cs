@@ -77,8 +77,7 @@ namespace Cyleno.Backup.HpSanLib
         }
 
         /// <summary>
-        /// The clusters and volumes are refreshed in place, but the method returns a new wrapper
-        /// built from the original reply, not the refreshed objects.
+        /// The clusters and volumes are refreshed in place, and the group that holds them is returned.
         /// </summary>
         public CHpGroupInfo GetGroupInfoRecursive()
         {
@@ -94,7 +93,7 @@ namespace Cyleno.Backup.HpSanLib
                     UpdateVolumeInfoEx(vol);
             }
 
-            return new CHpGroupInfo(resp);
+            return group;
         }
 
         public CHpClusterInfo GetClusterInfo(string clusterName)
