@@ -45,9 +45,14 @@ namespace Cyleno.Backup.HVAPI
         }
 
         /// <summary>
-        /// Equals is not overridden, so equal hashes alone do not make two instances compare equal
-        /// in a dictionary.
+        /// Equal when type, host name and credentials match: the fields that GetHashCode reads.
         /// </summary>
+        public override bool Equals(object obj)
+        {
+            CHvConnectionInfo other = obj as CHvConnectionInfo;
+            return other != null && _Type == other._Type && _HostName == other._HostName && CredsEqual(_Creds, other._Creds);
+        }
+
         public override int GetHashCode()
         {
             // hash credentials separatelly 
@@ -88,6 +93,15 @@ namespace Cyleno.Backup.HVAPI
 
             return _Creds.UserName.GetHashCode() + _Creds.EncryptedPassword.GetHashCode() +
                    _Creds.CurrentUser.GetHashCode() + _Creds.IsLocalProtect.GetHashCode();
+        }
+
+        private static bool CredsEqual(CCredentials left, CCredentials right)
+        {
+            if (left == null || right == null)
+                return left == right;
+
+            return left.UserName == right.UserName && left.EncryptedPassword == right.EncryptedPassword &&
+                   left.CurrentUser == right.CurrentUser && left.IsLocalProtect == right.IsLocalProtect;
         }
 
         public override string ToString()

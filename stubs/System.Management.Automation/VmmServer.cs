@@ -56,8 +56,9 @@ namespace ScvmmStandIn
                 m => _data.Hosts.Where(h => h.HostCluster == null && (int)h.VirtualizationPlatform == 2).Select(h => new { h.ID }));
             On("$cluster = Get-VMHostCluster -VMMServer \"{S}\" | Where { $_.ID -eq \"{G}\" };Get-VM -VMMServer \"{S}\" | Where { ($_.Status -ne 102) -and ($_.Status -ne \"Missing\") -and ($_.IsHighlyAvailable) -and ($_.Status -ne \"Deleting\") -and ($_.Status -ne \"HostNotResponding\") -and ($cluster.Nodes -contains $_.VMHost) }",
                 m => _data.VMs.Where(vm => Running(vm) && vm.IsHighlyAvailable && _data.Clusters.Any(c => IdIs(c, m) && c.Nodes.Contains(vm.VMHost))));
-            On("$hg = Get-VMHostGroup -VMMServer \"{S}\" | Where { $_.ID -eq  \"{G}\" };Get-Vm -VMMServer \"{S}\" | Where { $_.HostGroupPath.StartsWith($hg.Path) }",
-                m => _data.VMs.Where(vm => vm.HostGroupPath.StartsWith(_data.HostGroups.FirstOrDefault(g => IdIs(g, m))?.Path)));
+            On("$hg = Get-VMHostGroup -VMMServer \"{S}\" | Where { $_.ID -eq  \"{G}\" };Get-Vm -VMMServer \"{S}\" | Where { ($_.HostGroupPath -eq $hg.Path) -or $_.HostGroupPath.StartsWith($hg.Path + \"\\\") }",
+                m => _data.VMs.Where(vm => Same(vm.HostGroupPath, _data.HostGroups.FirstOrDefault(g => IdIs(g, m))?.Path)
+                    || vm.HostGroupPath.StartsWith(_data.HostGroups.FirstOrDefault(g => IdIs(g, m))?.Path + "\\")));
             On("$hg = Get-VMHostGroup -VMMServer \"{S}\" | Where { $_.ID -eq  \"{G}\" };Get-Vm -VMMServer \"{S}\" | Where { $_.HostGroupPath -eq $hg.Path }",
                 m => _data.VMs.Where(vm => Same(vm.HostGroupPath, _data.HostGroups.FirstOrDefault(g => IdIs(g, m))?.Path)));
             On("Get-VMHostGroup -VMMServer \"{S}\" | where { $_.ID -eq \"{G}\"}", m => _data.HostGroups.Where(g => IdIs(g, m)));

@@ -193,11 +193,11 @@ namespace Cyleno.Backup.HVAPI.SCVMM
                         string.Format( "Where {{ $_.ID -eq  \"{0}\" }}", hostGroupVmmId ) );
 
                 CVmmQuery getVmQuery = null;
-                // Recursive mode matches by path prefix, so child groups are included; it would
-                // also match a sibling group whose path merely starts with the same text.
+                // Recursive mode matches the group's own path or a path below it, so child groups are
+                // included and a sibling group whose path merely starts with the same text is not.
                 if( recursive )
                 {
-                    getVmQuery = CVmmQuery.CreatePipeQuery( "Get-Vm", "Where { $_.HostGroupPath.StartsWith($hg.Path) }" );
+                    getVmQuery = CVmmQuery.CreatePipeQuery( "Get-Vm", "Where { ($_.HostGroupPath -eq $hg.Path) -or $_.HostGroupPath.StartsWith($hg.Path + \"\\\") }" );
                 }
                 else
                 {

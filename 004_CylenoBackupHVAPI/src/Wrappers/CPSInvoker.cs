@@ -54,7 +54,9 @@ namespace Cyleno.Backup.HVAPI.Wrappers
             }
             catch (Exception ex)
             {
-                // Every failure during construction reaches callers as a CScvmmException.
+                // Every failure during construction releases what was opened and reaches callers
+                // as a CScvmmException.
+                Dispose();
                 throw CScvmmException.Create(ex);
             }
         }
@@ -306,7 +308,17 @@ namespace Cyleno.Backup.HVAPI.Wrappers
                     _CurrentInvoker = null;
 
                 if (_VMMServer != null)
-                    VMMServerDisconnect(_VMMServer);
+                {
+                    // A failed disconnect still lets the runspace and invoker be disposed.
+                    try
+                    {
+                        VMMServerDisconnect(_VMMServer);
+                    }
+                    catch (Exception ex)
+                    {
+                        Cyleno.Backup.Common.Log.Exception(ex);
+                    }
+                }
 
                 if (_runspace != null)
                     _runspace.Dispose();
@@ -581,6 +593,10 @@ namespace Cyleno.Backup.HVAPI.Wrappers
                     ID = parameter.Value.ToString();
                 }
             }
+
+            // Without an ID the command would only run again as it is.
+            if (ID == string.Empty)
+                throw ExceptionFactory.Create("Command '{0}' has no ID parameter.", command.CommandText);
 
             using (Pipeline pipel = _runspace.CreatePipeline())
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cyleno.Backup.Common;
+using Cyleno.Backup.HVAPI;
 using Cyleno.Backup.HVAPI.SCVMM;
 using Cyleno.Backup.Model;
 using Xunit;
@@ -42,7 +43,7 @@ namespace CylenoBackup.Tests.Part004
                 CSVHostGroup root = server.GetRootGroup();
                 Assert.True(root.IsRootGroup);
                 Dictionary<string, CSVHostGroup> groups = root.ChildGroupRefs.Select(server.GetHostGroup).ToDictionary(g => g.Name);
-                Assert.Equal(new[] { "Lab", "Prod" }, groups.Keys.OrderBy(n => n));
+                Assert.Equal(new[] { "Lab", "Prod", "ProdDR" }, groups.Keys.OrderBy(n => n));
 
                 CSVHostGroup prod = groups["Prod"];
                 Assert.Empty(prod.ChildHostRefs);
@@ -53,7 +54,7 @@ namespace CylenoBackup.Tests.Part004
 
                 // Lab holds a Hyper-V host and an ESX host: only the Hyper-V one counts, in the group and among all standalone hosts.
                 Assert.Equal("hv04", server.GetHost(Assert.Single(groups["Lab"].ChildHostRefs)).Name);
-                Assert.Equal(new[] { "hv03", "hv04" }, server.GetAllAloneHostsRefs().Select(id => server.GetHostByID(id).Name).OrderBy(n => n));
+                Assert.Equal(new[] { "hv03", "hv04", "hv05" }, server.GetAllAloneHostsRefs().Select(id => server.GetHostByID(id).Name).OrderBy(n => n));
             }
         }
 
@@ -64,6 +65,7 @@ namespace CylenoBackup.Tests.Part004
             {
                 CSVHostGroup prod = server.GetRootGroup().ChildGroupRefs.Select(server.GetHostGroup).Single(g => g.Name == "Prod");
                 Assert.Equal(new[] { "local01", "sql01", "web01" }, Names(server.GetHostGroupVms(prod.ID, false)));
+                // Recursive: the group and its child Branch, not the sibling ProdDR whose path starts with the same text.
                 Assert.Equal(new[] { "app01", "ghost01", "local01", "sql01", "web01" }, Names(server.GetHostGroupVms(prod.ID, true)));
 
                 CSVCluster cluster = server.GetCluster(prod.ChildClusterRefs[0]);
@@ -140,6 +142,14 @@ namespace CylenoBackup.Tests.Part004
                 Assert.Equal("Object was not found", Assert.Throws<CAppException>(() => server.GetVmByRef(unknown)).Message);
                 Assert.Empty(server.FindVmsByName("no-such-vm", true));
             }
+        }
+
+        [Fact]
+        public void ConnectionInfo_WithTheSameHostTypeAndCredentials_FindsTheSameDictionaryEntry()
+        {
+            var connections = new Dictionary<CHvConnectionInfo, string> { { new CHvConnectionInfo(CDBHost.EType.ScvmmServer, ServerName, null, HvRootServerTypes.Scvmm), "open" } };
+            Assert.True(connections.ContainsKey(new CHvConnectionInfo(CDBHost.EType.ScvmmServer, ServerName, null, HvRootServerTypes.Scvmm)));
+            Assert.False(connections.ContainsKey(new CHvConnectionInfo(CDBHost.EType.HypervServer, ServerName, null, HvRootServerTypes.StandaloneHost)));
         }
 
         private static string[] Names(IEnumerable<CSVVM> vms)
