@@ -42,5 +42,10 @@ namespace OffhostValidationTools
       {
          get {return _toolId;}
       }
+
+      internal CRpcInvoker RpcInvoker
+      {
+         get {return _rpcInvoker;}
+      }
    }
 }

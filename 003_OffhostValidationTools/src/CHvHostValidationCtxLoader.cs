@@ -124,7 +124,7 @@ namespace OffhostValidationTools
          ToolLog.TabMessage(0, "[{0}] The following volumes was found on host:", _host.Name);
          foreach (CVolumeInfo volume in volumes)
          {
-            Log.TabMessage(1, "[{0}] Volume mount point '{1}'.", _host.Name, volume.MountPoint);
+            ToolLog.TabMessage(1, "[{0}] Volume mount point '{1}'.", _host.Name, volume.MountPoint);
          }
       }
 

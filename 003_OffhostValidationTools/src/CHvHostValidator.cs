@@ -62,7 +62,7 @@ namespace OffhostValidationTools
             ToolLog.Exception(e, "[{0}] Failed to process host.", hvHost.Name);
             toolTaskLog.AddFailed(e);
             toolTaskLog.AddWarning("[TBD][{0}] Processing finished with errors.", hvHost.Name);
-            hostResult.AddError(e.Message);
+            hostResult.AddError("{0}", e.Message);
          }
       }
    }

@@ -35,14 +35,22 @@ namespace OffhostValidationTools
          CHvDbHost hvHost2Connect = new CHvDbHost(_offhost.Info);
 
          // The proxy connection is registered before the host tester is created, so if tester
-         // setup throws the connection is already in the dispose list.
+         // setup throws the connection is released with the dispose list.
          _offhostHvIntegration = CCylenoHvIntegrator.Connect(_offhost.Name, _offhost.GetConnPoints(), hvHost2Connect.HvIntegrationOptions.MgmtPort, hvHost2Connect.GetConnectionCredentials());
          _disposeList.Add(_offhostHvIntegration);
 
-         _offhostVss = _offhostHvIntegration.CreateOffhostVss();
+         try
+         {
+            _offhostVss = _offhostHvIntegration.CreateOffhostVss();
 
-         _onhostTester = new CylenoOffhostTester(_hvHost);
-         _disposeList.Add(_onhostTester);
+            _onhostTester = new CylenoOffhostTester(_hvHost);
+            _disposeList.Add(_onhostTester);
+         }
+         catch
+         {
+            _disposeList.Dispose();
+            throw;
+         }
       }
 
       public void Dispose()
@@ -68,7 +76,7 @@ namespace OffhostValidationTools
          }
          catch (Exception ex)
          {
-            hostResult.SetVolumeFailed(snapshotRequest.VolumeMountPoint,  ex.Message);
+            hostResult.SetVolumeFailed(snapshotRequest.VolumeMountPoint,  "{0}", ex.Message);
             Log.Exception(ex);
          }
       }
@@ -78,9 +86,10 @@ namespace OffhostValidationTools
          ToolLog.Message("[{0}] Creating snapshot volume '{1}'. Provider id: '{2}'.", _hvHost.Name, snapshotRequest.VolumeMountPoint, snapshotRequest.ProviderId.ToString());
          using (CTaskLogTrace tlog = new CTaskLogTrace(_toolTaskLog.TaskLog, "[TBD][{0}] Creating snapshot volume '{1}'.(Provider Id: '{2}').", _hvHost.Name, snapshotRequest.VolumeMountPoint, snapshotRequest.ProviderId.ToString()))
          {
+            Guid snapshotId = Guid.Empty;
             try
             {
-               Guid snapshotId = _onhostTester.BeginSnapshot(snapshotRequest.VolumeMountPoint, snapshotRequest.ProviderId);
+               snapshotId = _onhostTester.BeginSnapshot(snapshotRequest.VolumeMountPoint, snapshotRequest.ProviderId);
                // Polls every 5 seconds with no upper limit; the loop only ends on SUCCEEDED or
                // FAILED.
                while (true)
@@ -103,6 +112,9 @@ namespace OffhostValidationTools
             catch (Exception ex)
             {
                tlog.Fail(ex);
+               // A snapshot that was begun is removed here, as its holder was never made.
+               if (snapshotId != Guid.Empty)
+                  new COnHostSnapshotHolder(snapshotId, null, _onhostTester).Dispose();
                throw;
             }
          }

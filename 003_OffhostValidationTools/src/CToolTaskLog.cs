@@ -33,9 +33,9 @@ namespace OffhostValidationTools
         public void AddFailed(System.Exception exc)
         {
             var message = exc.Message;
-            // The exception message is used as a format string with no args, so a message
-            // containing braces makes string.Format throw.
-            AppendMessage(ETaskLogRecordStatus.EFailed, message);
+            // The exception message is an argument, not the format string, so braces in it stay
+            // as they are.
+            AppendMessage(ETaskLogRecordStatus.EFailed, "{0}", message);
         }
 
         private void AppendMessage(ETaskLogRecordStatus status, string title, params object[] args)

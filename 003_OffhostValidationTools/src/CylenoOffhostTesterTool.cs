@@ -31,12 +31,14 @@ namespace OffhostValidationTools
    #endregion
 
       /// <summary>
-      /// Wraps an already started tool. This path leaves the host, deployer and dispose list unset,
-      /// and Dispose depends on them.
+      /// Wraps an already started tool. This path leaves the host and deployer unset, so Dispose
+      /// stops the tool but deletes no executable.
       /// </summary>
       public CylenoOffhostTester( CDeployerToolInvoker invoker )
       {
          _invoker   = invoker;
+         _toolCmd     = new CDeployerToolCommander(invoker.RpcInvoker);
+         _listDispose = new CDisposableList();
       }
 
       public CylenoOffhostTester(CHost host)
@@ -45,17 +47,31 @@ namespace OffhostValidationTools
          _listDispose   = new CDisposableList();
 
          // The deployer is registered for disposal before installation, so it is released by
-         // Dispose after the tool is removed.
+         // Dispose after the tool is removed, or here if installation fails.
          _proxyDeployer = CProxyDeployer.Connect(_hvHost);
          _listDispose. Add( _proxyDeployer );
 
-         InstallOffhostTester();
+         try
+         {
+            InstallOffhostTester();
+         }
+         catch
+         {
+            _listDispose.Dispose();
+            throw;
+         }
       }
 
       public void Dispose()
       {
-         UnInstallOffhostTester();
-         _listDispose.Dispose();
+         try
+         {
+            UnInstallOffhostTester();
+         }
+         finally
+         {
+            _listDispose.Dispose();
+         }
       }
 
       /// <summary>
@@ -64,7 +80,7 @@ namespace OffhostValidationTools
       /// </summary>
       public Guid BeginSnapshot(string volumeMoountPoint, Guid providerId)
       {
-         Log.Message("[{0}] Starting snapshot creation, volume '{1}', provider: '{2}'.", _hvHost.Name, volumeMoountPoint, providerId.ToString());
+         Log.Message("[{0}] Starting snapshot creation, volume '{1}', provider: '{2}'.", _hvHost?.Name, volumeMoountPoint, providerId.ToString());
          
          CInvokeInputArg arg = new CInvokeInputArg();
          arg.SetString("VolumeMountPoint", volumeMoountPoint);
@@ -101,7 +117,7 @@ namespace OffhostValidationTools
 
       public void RemoveSnapshot(Guid snapshotId)
       {
-         Log.Message("[{0}] Removing snapshot '{1}'.", _hvHost.Name, snapshotId.ToString());
+         Log.Message("[{0}] Removing snapshot '{1}'.", _hvHost?.Name, snapshotId.ToString());
          CInvokeInputArg arg = new CInvokeInputArg();
          arg.SetGuid("SnapshotId", snapshotId);
 
@@ -123,12 +139,13 @@ namespace OffhostValidationTools
 
       private  void UnInstallOffhostTester()
       {
-         Log.Message("[{0}] Removing '{1}' tool.", _hvHost.Name, CylenoOffhostTesterTool_NAME );
+         Log.Message("[{0}] Removing '{1}' tool.", _hvHost?.Name, CylenoOffhostTesterTool_NAME );
 
          // Gives the tool 60000 ms (60 seconds) to stop before the executable is deleted. The
          // returned timeout flag is ignored.
          _toolCmd.StopTool( _invoker.ToolId, 60000 );
-         CDeployerToolHelper.Remove(_proxyDeployer.DeployerService, CylenoOffhostTesterTool_EXE);
+         if (_proxyDeployer != null)
+            CDeployerToolHelper.Remove(_proxyDeployer.DeployerService, CylenoOffhostTesterTool_EXE);
       }
    }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using Cyleno.Backup.Core;
 using Cyleno.Backup.Interaction.Management;
+using Cyleno.Backup.ProxyProvider;
 using OffhostValidationTools;
 using Xunit;
 
@@ -40,24 +41,32 @@ namespace CylenoBackup.Tests.Part003Run
         /// </summary>
         private XmlDocument Run(string hosts, params string[] names)
         {
+            WithInventory(hosts, delegate
+            {
+                _run = new CHvValidateSubmission(CHost.Get("off"), names.Select(CHost.Get).ToArray());
+                _run.HostValidated += delegate { _validated++; };
+                _run.Process();
+            });
+            XmlDocument report = new XmlDocument();
+            report.LoadXml(_run.SerialXmlReport);
+            return report;
+        }
+
+        private static void WithInventory(string hosts, Action action)
+        {
             string inventory = Path.GetTempFileName();
             File.WriteAllText(inventory, "<Inventory><Host Name='off' Role='Proxy'>" + Provider(HwA, "Hardware", "*") + "</Host>"
                 + hosts + "<Proxy Name='off' Host='off'/></Inventory>");
             Environment.SetEnvironmentVariable("CYLENO_HV_INVENTORY", inventory);
             try
             {
-                _run = new CHvValidateSubmission(CHost.Get("off"), names.Select(CHost.Get).ToArray());
-                _run.HostValidated += delegate { _validated++; };
-                _run.Process();
+                action();
             }
             finally
             {
                 Environment.SetEnvironmentVariable("CYLENO_HV_INVENTORY", null);
                 File.Delete(inventory);
             }
-            XmlDocument report = new XmlDocument();
-            report.LoadXml(_run.SerialXmlReport);
-            return report;
         }
 
         private static string Volume(XmlDocument report, string host, string mountPoint)
@@ -83,7 +92,7 @@ namespace CylenoBackup.Tests.Part003Run
             XmlDocument report = Run(HvOk
                 + "<Host Name='hvnohw'>" + Provider(Sys, "System", "*") + "<Disk DeviceId='PD1' Name='NetApp LUN' Inquiry='NETAPP  LUN C-Mode      9111'/>"
                 + @"<Volume MountPoint='C:\'/><Volume MountPoint='D:\'/>" + Vm("vm2", @"D:\VMs\vm2") + "</Host>"
-                + "<Host Name='hvfail'>" + Provider(HwB, "Hardware", @"F:\") + @"<Volume MountPoint='F:\' SnapshotError='The array is busy.'/>"
+                + "<Host Name='hvfail'>" + Provider(HwB, "Hardware", @"F:\") + @"<Volume MountPoint='F:\' SnapshotError='The array {3PAR-01} is busy.'/>"
                 + Vm("vm3", @"F:\VMs\vm3") + "</Host>",
                 "hvok", "hvnohw", "hvfail");
 
@@ -94,7 +103,7 @@ namespace CylenoBackup.Tests.Part003Run
             Assert.Equal("EWarning: [TBD] Hardware vss provider was not found on host.", Volume(report, "hvnohw", @"C:\"));
             Assert.Equal("EWarning: [TBD] Hardware vss provider was not found on host.", Volume(report, "hvnohw", @"D:\"));
             Assert.Equal(new[] { "EWarning: [TBD][hvnohw] To see supported vss providers for disk 'NetApp LUN' go to http://www.vendor.example" }, Notes(report, "hvnohw"));
-            Assert.Equal("EFailed: The array is busy.", Volume(report, "hvfail", @"F:\"));
+            Assert.Equal("EFailed: The array {3PAR-01} is busy.", Volume(report, "hvfail", @"F:\"));
             Assert.Equal(3, _validated);
 
             CTaskLogUpdates log = _run.TaskLog.ExportUpdates(0);
@@ -108,7 +117,7 @@ namespace CylenoBackup.Tests.Part003Run
             Assert.Equal("[TBD] Hardware vss provider was not found on host.", noHw.Description);
             CTaskLogRecord failed = Record(@"[hvfail] Creating snapshot volume 'F:\'");
             Assert.Equal(ETaskLogRecordStatus.EFailed, failed.Status);
-            Assert.Equal("The array is busy.", failed.Description);
+            Assert.Equal("The array {3PAR-01} is busy.", failed.Description);
 
             // The tester tool ran on the host from its uploaded copy (its log is there) and was removed afterwards.
             string upload = Path.Combine(Path.GetTempPath(), "CylenoHvHosts", "hvok", "Upload");
@@ -144,15 +153,37 @@ namespace CylenoBackup.Tests.Part003Run
         [Fact]
         public void UnreachableHostGetsAnErrorNoteAndTheRunGoesOn()
         {
-            XmlDocument report = Run("<Host Name='hvdown' Unreachable='The RPC server is unavailable.'/>" + HvOk, "hvdown", "hvok");
+            XmlDocument report = Run("<Host Name='hvdown' Unreachable='The RPC server is unavailable. {0x800706BA}'/>" + HvOk, "hvdown", "hvok");
 
-            Assert.Equal(new[] { "EFailed: Failed to connect to host 'hvdown'. The RPC server is unavailable." }, Notes(report, "hvdown"));
+            Assert.Equal(new[] { "EFailed: Failed to connect to host 'hvdown'. The RPC server is unavailable. {0x800706BA}" }, Notes(report, "hvdown"));
             Assert.Empty(report.SelectNodes("//Host[@Name='hvdown']/Volumes/Volume"));
             Assert.Equal(ETaskLogRecordStatus.EFailed, Record("[hvdown] Collecting vss providers.").Status);
             Assert.Equal(ETaskLogRecordStatus.EWarning, Record("[hvdown] Processing finished with errors.").Status);
             Assert.Equal("ESucceeded: [TBD] Test was completed", Volume(report, "hvok", @"E:\"));
             Assert.Equal(2, _validated);
             Assert.Equal("[TBD] Validation was finished.", _run.TaskLog.ExportUpdates(0).UpdatedRecords.Last().Title);
+        }
+
+        [Fact]
+        public void TesterOverAStartedTool_SnapshotsAndStopsTheToolOnDispose()
+        {
+            WithInventory(HvOk, delegate
+            {
+                CHost host = CHost.Get("hvok");
+                using (CProxyDeployer deployer = CProxyDeployer.Connect(host))
+                {
+                    CFileCommander files = deployer.DeployerService.CreateFileCommander();
+                    string exe = Path.Combine(files.GetUploadDir(), "CylenoOffhostTester.exe");
+                    files.UploadFile(Path.Combine(Path.GetDirectoryName(typeof(CylenoOffhostTester).Assembly.Location), "CylenoOffhostTester.exe"), exe);
+                    CDeployerToolInvoker tool = new CDeployerToolCommander(CRpcInvoker.Connect(host.Name, host.GetConnPoints(), null, 6160)).StartTool("CylenoOffhostTester", exe);
+
+                    using (CylenoOffhostTester tester = new CylenoOffhostTester(tool))
+                        tester.RemoveSnapshot(tester.BeginSnapshot(@"E:\", new Guid(HwA)));
+
+                    Assert.Contains("is not running", Assert.ThrowsAny<Exception>(() => tool.Call("GetSnapshotState", new CInvokeInputArg())).Message);
+                    files.DeleteFile(exe);
+                }
+            });
         }
     }
 }

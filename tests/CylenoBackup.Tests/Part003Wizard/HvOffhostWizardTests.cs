@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -54,6 +56,10 @@ namespace CylenoBackup.Tests.Part003Wizard
                 Assert.Equal(new[] { 63, 64 }, hosts.Select(i => CWizardDriver.Get<int>(i.SubItems[1].Tag, "Index")));
                 Assert.StartsWith("[TBD] Hardware vss provider was not found", hosts[1].SubItems[1].Text);
                 Assert.Equal("Process executed with warning", CWizardDriver.Get<Label>(summary, "_lblResult").Text);
+
+                // Shown again, the page still lists each host once.
+                summary.UpdateView();
+                Assert.Equal(2, CWizardDriver.Get<ListView>(summary, "_listSummary").Items.Count);
             });
         }
 
@@ -69,6 +75,15 @@ namespace CylenoBackup.Tests.Part003Wizard
                 Assert.Contains("Host hvsoft", report);
                 Assert.Contains("<b>off</b>", report);
             });
+        }
+
+        [Fact]
+        public void LogSorter_UntaggedRowsCompareEqual()
+        {
+            IComparer sorter = (IComparer)Activator.CreateInstance(typeof(SummaryPage).Assembly.GetType("OffhostValidationTools.Ui.Helpers.CLogItemSorter"), 0, true);
+            ListViewItem row = new ListViewItem("untagged");
+            Assert.Equal(0, sorter.Compare(row, row));
+            Assert.Equal(0, sorter.Compare(row, new ListViewItem("untagged too")));
         }
 
         /// <summary>

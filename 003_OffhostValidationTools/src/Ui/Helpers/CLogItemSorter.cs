@@ -18,7 +18,7 @@ namespace OffhostValidationTools.Ui.Helpers
         {
             if(((ListViewItem)y).Tag == null)
             {
-                return 1;
+                return ((ListViewItem)x).Tag == null ? 0 : 1;
             }
             if(((ListViewItem)x).Tag == null)
             {

@@ -29,8 +29,8 @@ namespace OffhostValidationTools.Ui.Helpers
             xmlDoc.LoadXml(xmlText);
 
             var createTime = string.Format(
-                "Report generated at {0} for time zone (UTC+04:00) Moscow, St. Petersburg, Volgograd",
-                DateTime.Now.ToShortTimeString());
+                "Report generated at {0} for time zone {1}",
+                DateTime.Now.ToShortTimeString(), TimeZoneInfo.Local.DisplayName);
 
             // Both values are added under the root before the transform, so the stylesheet can
             // read them. The time is local and in short format.

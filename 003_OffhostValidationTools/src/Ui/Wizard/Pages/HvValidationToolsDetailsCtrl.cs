@@ -258,11 +258,13 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
         {
             _toolTipTimer.Stop();
             _toolTipTimer.Interval = 500;
+            _toolTipTimer.Tick -= ToolTipTimerTick;
             _toolTipTimer.Tick += ToolTipTimerTick;
             _toolTipTimer.Start();
 
             _updateDurationTimer.Stop();
             _updateDurationTimer.Interval = 1000;
+            _updateDurationTimer.Tick -= UpdateDurationTimerTick;
             _updateDurationTimer.Tick += UpdateDurationTimerTick;
             _updateDurationTimer.Start();
         }

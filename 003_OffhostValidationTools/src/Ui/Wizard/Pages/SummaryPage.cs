@@ -64,6 +64,7 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
         {
             _toolTipTimer.Stop();
             _toolTipTimer.Interval = 500;
+            _toolTipTimer.Tick -= ToolTipTimerTick;
             _toolTipTimer.Tick += ToolTipTimerTick;
             _toolTipTimer.Start();
         }
@@ -101,6 +102,7 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
 
         private void InitListHostsResult()
         {
+            _listSummary.Items.Clear();
             foreach (var host in _hosts)
             {
                 var item = CreateLvi(host);
