@@ -57,10 +57,9 @@ namespace ScvmmStandIn
             On("$cluster = Get-VMHostCluster -VMMServer \"{S}\" | Where { $_.ID -eq \"{G}\" };Get-VM -VMMServer \"{S}\" | Where { ($_.Status -ne 102) -and ($_.Status -ne \"Missing\") -and ($_.IsHighlyAvailable) -and ($_.Status -ne \"Deleting\") -and ($_.Status -ne \"HostNotResponding\") -and ($cluster.Nodes -contains $_.VMHost) }",
                 m => _data.VMs.Where(vm => Running(vm) && vm.IsHighlyAvailable && _data.Clusters.Any(c => IdIs(c, m) && c.Nodes.Contains(vm.VMHost))));
             On("$hg = Get-VMHostGroup -VMMServer \"{S}\" | Where { $_.ID -eq  \"{G}\" };Get-Vm -VMMServer \"{S}\" | Where { ($_.HostGroupPath -eq $hg.Path) -or $_.HostGroupPath.StartsWith($hg.Path + \"\\\") }",
-                m => _data.VMs.Where(vm => Same(vm.HostGroupPath, _data.HostGroups.FirstOrDefault(g => IdIs(g, m))?.Path)
-                    || vm.HostGroupPath.StartsWith(_data.HostGroups.FirstOrDefault(g => IdIs(g, m))?.Path + "\\")));
+                m => { string path = GroupPath(m); return _data.VMs.Where(vm => Same(vm.HostGroupPath, path) || vm.HostGroupPath.StartsWith(path + "\\")); });
             On("$hg = Get-VMHostGroup -VMMServer \"{S}\" | Where { $_.ID -eq  \"{G}\" };Get-Vm -VMMServer \"{S}\" | Where { $_.HostGroupPath -eq $hg.Path }",
-                m => _data.VMs.Where(vm => Same(vm.HostGroupPath, _data.HostGroups.FirstOrDefault(g => IdIs(g, m))?.Path)));
+                m => { string path = GroupPath(m); return _data.VMs.Where(vm => Same(vm.HostGroupPath, path)); });
             On("Get-VMHostGroup -VMMServer \"{S}\" | where { $_.ID -eq \"{G}\"}", m => _data.HostGroups.Where(g => IdIs(g, m)));
             On("Get-VMHostCluster -VMMServer \"{S}\" | where { $_.ID -eq \"{G}\"} ", m => _data.Clusters.Where(c => IdIs(c, m)));
             On("Get-VMHost -VMMServer \"{S}\" | where { $_.ID -eq \"{G}\"}", m => _data.Hosts.Where(h => IdIs(h, m)));
@@ -157,6 +156,14 @@ namespace ScvmmStandIn
         private static bool Present(VM vm)
         {
             return vm.Status != VMComputerSystemState.Missing && vm.Status != VMComputerSystemState.Deleting && vm.Status != VMComputerSystemState.HostNotResponding;
+        }
+
+        /// <summary>
+        /// The path of the host group that the match's {G} names; null when there is none.
+        /// </summary>
+        private string GroupPath(Match match)
+        {
+            return _data.HostGroups.FirstOrDefault(g => IdIs(g, match))?.Path;
         }
 
         private static bool IdIs(object item, Match match)
