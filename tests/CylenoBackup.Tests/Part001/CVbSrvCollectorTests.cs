@@ -17,7 +17,7 @@ using Xunit;
 namespace CylenoBackup.Tests.Part001
 {
     /// <summary>
-    /// Jobs 15-23 through CVbSrvServiceProxy.Create against the backup server stand-in (stubs/CylenoBackupServerStub,
+    /// The collector's sessions and services through CVbSrvServiceProxy.Create against the backup server stand-in (stubs/CylenoBackupServerStub,
     /// state from BackupServer.xml). Each test has a port, so a server, of its own.
     /// </summary>
     public class CVbSrvCollectorTests
