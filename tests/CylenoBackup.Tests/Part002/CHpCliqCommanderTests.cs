@@ -6,8 +6,8 @@ using Xunit;
 namespace CylenoBackup.Tests.Part002
 {
     /// <summary>
-    /// Jobs 10 to 14 over SSH against the CLIQ stand-in that stubs/FakeCliq/start.sh starts
-    /// (127.0.0.1:16022, user cliq, password cliq, array state from stubs/FakeCliq/san.xml).
+    /// Connecting, reading, existence checks, iSCSI servers and snapshots over SSH against the CLIQ stand-in that
+    /// stubs/FakeCliq/start.sh starts (127.0.0.1:16022, user cliq, password cliq, array state from stubs/FakeCliq/san.xml).
     /// </summary>
     public class CHpCliqCommanderTests
     {
