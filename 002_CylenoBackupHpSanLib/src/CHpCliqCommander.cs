@@ -348,9 +348,9 @@ namespace Cyleno.Backup.HpSanLib
             _cliqSshInvoker.RunCmd(cmdText, this._commandTimeout, true);
         }
 
-        public void DeleteSnapshot(string volumeName)
+        public void DeleteSnapshot(string snapshotName)
         {
-            string cmdText = String.Format("deleteSnapshot snapshotName=\"{0}\"", EscapeArg(volumeName));
+            string cmdText = String.Format("deleteSnapshot snapshotName=\"{0}\"", EscapeArg(snapshotName));
             _cliqSshInvoker.RunCmd(cmdText, this._commandTimeout, true);
         }
 
