@@ -190,9 +190,7 @@ namespace Cyleno.Backup.HpSanLib
             if (confirm)
                 SendData("y"); //yes+enter
 
-            CHpCliqResponseContainer result = WaitForCommandComplete(TimeSpan.FromMilliseconds(timeout));
-
-            return result;
+            return WaitForCommandComplete(TimeSpan.FromMilliseconds(timeout));
         }
 
         private CHpCliqResponseContainer WaitForCommandComplete(TimeSpan timeout)
@@ -276,8 +274,7 @@ namespace Cyleno.Backup.HpSanLib
                 
                 response = response.Substring(xmlPos);
 
-                CHpCliqResponseContainer outVal = new CHpCliqResponseContainer(response);
-                return outVal;
+                return new CHpCliqResponseContainer(response);
             }
             catch (Exception ex)
             {
