@@ -66,13 +66,13 @@ namespace Cyleno.Backup.HpSanLib
 		{
 			get
 			{
-				List<string> locations = new List<string>();
+				List<string> systemNames = new List<string>();
 				XmlNode[] nsmNodes = CXmlHelper.FindChildNodesByName(_rootNode, "nsm");
 				foreach (XmlNode nsmNode in nsmNodes)
 				{
-					locations.Add(CXmlHelper.GetAttrValue(nsmNode, "name"));
+					systemNames.Add(CXmlHelper.GetAttrValue(nsmNode, "name"));
 				}
-				return locations.ToArray();
+				return systemNames.ToArray();
 			}
 		}
 
