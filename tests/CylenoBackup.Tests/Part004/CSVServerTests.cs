@@ -10,7 +10,8 @@ using Xunit;
 namespace CylenoBackup.Tests.Part004
 {
     /// <summary>
-    /// Jobs 5-9 against the SCVMM stand-in and its inventory, stubs/System.Management.Automation/scvmm-data.xml.
+    /// Connect, browse groups, hosts and clusters, list VMs, read their details and delete one, against the SCVMM
+    /// stand-in and its inventory, stubs/System.Management.Automation/scvmm-data.xml.
     /// </summary>
     public class CSVServerTests : IClassFixture<ScvmmConsoleFixture>
     {
