@@ -212,8 +212,8 @@ namespace Cyleno.Backup.HVAPI
     enum VMComputerSystemState
     {
         /// <summary>
-        /// This value is formatted into the VM status filter in CSVHost, so changing it changes
-        /// which VMs are skipped.
+        /// This value is formatted into the VM status filters in CSVHost and CSVServer, so changing
+        /// it changes which VMs are skipped.
         /// </summary>
         Stored = 102,
         Missed = 103,

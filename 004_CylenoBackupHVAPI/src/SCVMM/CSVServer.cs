@@ -165,7 +165,7 @@ namespace Cyleno.Backup.HVAPI.SCVMM
                 // Missing, Deleting or HostNotResponding are skipped.
                 var getVmQuery =
                     CVmmQuery.CreatePipeQuery("Get-VM",
-                        string.Format( @"Where {{ ($_.Status -ne {0}) -and ($_.Status -ne ""Missing"") -and ($_.IsHighlyAvailable) -and ($_.Status -ne ""Deleting"") -and ($_.Status -ne ""HostNotResponding"") -and ($cluster.Nodes -contains $_.VMHost) }}", 102 ));
+                        string.Format( @"Where {{ ($_.Status -ne {0}) -and ($_.Status -ne ""Missing"") -and ($_.IsHighlyAvailable) -and ($_.Status -ne ""Deleting"") -and ($_.Status -ne ""HostNotResponding"") -and ($cluster.Nodes -contains $_.VMHost) }}", (Int32)VMComputerSystemState.Stored ));
 
                 var vmQuery = CVmmQuery.Merge(getClusterQuery, getVmQuery);
 
