@@ -134,14 +134,14 @@ namespace Cyleno.Backup.HVAPI.SCVMM
             // Select ID reduces each result to its ID.
             CVmmQuery query = CVmmQuery.CreatePipeQuery( "Get-VmHost", 
                 @"where {!($_.HostCluster)  -and ($_.VirtualizationPlatform -eq 2) } | Select ID" );
-            Collection<PSObject> Clusters = _Invoker.Invoke(query);
+            Collection<PSObject> Hosts = _Invoker.Invoke(query);
 
             List<Guid> retValue = new List<Guid>();
 
-            foreach (PSObject Cluster in Clusters)
+            foreach (PSObject Host in Hosts)
             {
-                Guid clusterId = (Guid)Cluster.Properties["ID"].Value;
-                retValue.Add(clusterId);
+                Guid hostId = (Guid)Host.Properties["ID"].Value;
+                retValue.Add(hostId);
             }
 
             return retValue.ToArray();
