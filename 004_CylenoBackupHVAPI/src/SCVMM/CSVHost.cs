@@ -95,7 +95,7 @@ namespace Cyleno.Backup.HVAPI.SCVMM
         {
             try
             {
-            List<CSVVM> Psobjs = new List<CSVVM>();
+            List<CSVVM> vms = new List<CSVVM>();
 
             // The host name is placed inside double quotes, so a name that itself holds a quote
             // would break the command.
@@ -112,10 +112,10 @@ namespace Cyleno.Backup.HVAPI.SCVMM
 
             foreach (PSObject psobj in results)
             {
-                Psobjs.Add(new CSVVM(this, psobj));
+                vms.Add(new CSVVM(this, psobj));
             }
-            Log.Message("Total VMS: {0}", Psobjs.Count);
-            return Psobjs.ToArray();
+            Log.Message("Total VMS: {0}", vms.Count);
+            return vms.ToArray();
             }
             catch (Exception e)
             {
@@ -133,7 +133,7 @@ namespace Cyleno.Backup.HVAPI.SCVMM
             Log.Message("GetVMs");
             try
             {
-            List<CSVVM> Psobjs = new List<CSVVM>();
+            List<CSVVM> vms = new List<CSVVM>();
 
             string GetVMCmd = string.Format(@"Get-VM -VmHost ""{0}""", _Name);
             // Same filter as GetAllVMs plus !IsHighlyAvailable, so clustered VMs are left out.
@@ -144,10 +144,10 @@ namespace Cyleno.Backup.HVAPI.SCVMM
 
             foreach (PSObject psobj in results)
             {
-                Psobjs.Add(new CSVVM(this, psobj));
+                vms.Add(new CSVVM(this, psobj));
             }
-            Log.Message("Total VMS: {0}", Psobjs.Count);
-            return Psobjs.ToArray();
+            Log.Message("Total VMS: {0}", vms.Count);
+            return vms.ToArray();
             }
             catch (Exception e)
             {
