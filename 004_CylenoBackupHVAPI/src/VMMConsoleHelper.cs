@@ -58,14 +58,14 @@ namespace Cyleno.Backup.HVAPI
                 // the next separator) rather than at the install dir. Snapin copies elsewhere
                 // under it are then found too. For example, "C:\Program Files\X\bin" is cut to
                 // "C:\Program Files".
-                int indexOfIDea = pathVMMInstallDir.IndexOf("Program Files");
-                if (indexOfIDea != -1)
+                int indexOfProgramFiles = pathVMMInstallDir.IndexOf("Program Files");
+                if (indexOfProgramFiles != -1)
                 {
-                    int indexPrev = pathVMMInstallDir.IndexOf("\\", indexOfIDea);
-                    if (indexPrev == -1)
-                        indexPrev = pathVMMInstallDir.IndexOf("/", indexOfIDea);
-                    if (indexPrev != -1)
-                        startingPath = pathVMMInstallDir.Substring(0, indexPrev);
+                    int indexOfSeparator = pathVMMInstallDir.IndexOf("\\", indexOfProgramFiles);
+                    if (indexOfSeparator == -1)
+                        indexOfSeparator = pathVMMInstallDir.IndexOf("/", indexOfProgramFiles);
+                    if (indexOfSeparator != -1)
+                        startingPath = pathVMMInstallDir.Substring(0, indexOfSeparator);
                 }
                 List<string> PathArray = new List<string>();
                 // Collects every folder that holds the snapin dll. A folder that cannot be read is
