@@ -84,9 +84,7 @@ namespace Cyleno.Backup.HVAPI.Wrappers
             string queryString = query
                 + string.Format(" -VMMServer \"{0}\"", VMM_SERVER_NAME_LABEL)
                 + " | " + pipeQuery;
-            CVmmQuery CommandQuery = new CVmmQuery(queryString);
-
-            return CommandQuery;
+            return new CVmmQuery(queryString);
         }
 
         /// <summary>
@@ -98,9 +96,7 @@ namespace Cyleno.Backup.HVAPI.Wrappers
         {
             string queryString = query
                 + string.Format(" -VMMServer \"{0}\"", VMM_SERVER_NAME_LABEL);
-            CVmmQuery CommandQuery = new CVmmQuery(queryString);
-
-            return CommandQuery;
+            return new CVmmQuery(queryString);
         }
 
         /// <summary>
