@@ -56,11 +56,11 @@ namespace Cyleno.Backup.HVAPI
         public override int GetHashCode()
         {
             // hash credentials separatelly 
-            int credsHach = ComputeCredsHash();
+            int credsHash = ComputeCredsHash();
             // Summing the hashes can overflow; that is harmless because the project is not
             // compiled with checked arithmetic by default. A null host name throws
             // NullReferenceException here.
-            return credsHach + _HostName.GetHashCode() + ((object) _Type).GetHashCode();
+            return credsHash + _HostName.GetHashCode() + _Type.GetHashCode();
         }
 
         /// <summary>
