@@ -80,7 +80,7 @@ namespace Cyleno.Backup.HVAPI.SCVMM
         }
 
         /// <summary>
-        /// Resolves a public instance property by name at run time, so the shown code does not need
+        /// Resolves a public instance property by name at run time, so this code does not need
         /// a compile-time reference to the object's type.
         /// </summary>
         private object GetProperty(object DiskObj, string PropName)
