@@ -15,7 +15,7 @@ namespace Cyleno.Backup.SSH
     public class ShellStream : IDisposable
     {
         private static readonly Regex _escSequence = new Regex("\x1B(\\[[0-?]*[ -/]*[@-~]|[@-Z\\\\-_])");
-        private static readonly Encoding _bytes = Encoding.GetEncoding(28591);
+        private static readonly Encoding _latin1 = Encoding.GetEncoding(28591);
         private readonly SshClient _client;
         private Renci.SshNet.ShellStream _stream;
         private bool _closed;
@@ -53,7 +53,7 @@ namespace Cyleno.Backup.SSH
 
             if (!RemoveEscChars)
                 return data.ToArray();
-            return _bytes.GetBytes(_escSequence.Replace(_bytes.GetString(data.ToArray()), String.Empty));
+            return _latin1.GetBytes(_escSequence.Replace(_latin1.GetString(data.ToArray()), String.Empty));
         }
 
         internal void Write(string text)
