@@ -155,16 +155,16 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
                 switch(tlRec.Status)
                 {
                     case ETaskLogRecordStatus.ESuccess:
-                        item.ImageIndex = 63;
+                        item.ImageIndex = SImageLists.Success;
                         break;
                     case ETaskLogRecordStatus.EWarning:
-                        item.ImageIndex = 64;
+                        item.ImageIndex = SImageLists.Warning;
                         break;
                     case ETaskLogRecordStatus.EFailed:
-                        item.ImageIndex = 65;
+                        item.ImageIndex = SImageLists.Error;
                         break;
                     case ETaskLogRecordStatus.EInProgress:
-                        item.ImageIndex = 66;
+                        item.ImageIndex = SImageLists.InProgress;
                         break;
                 }
             }

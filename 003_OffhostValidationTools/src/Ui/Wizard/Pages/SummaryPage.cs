@@ -14,10 +14,10 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
         /// Indexes into SImageLists.Instance.SmallImageList, so they must match that shared list's
         /// order.
         /// </summary>
-        private const int InformationImageIndex = 63;
-        private const int WarningImageIndex = 64;
-        private const int ErrorImageIndex = 65;
-        private const int HostImageIndex = 79;
+        private const int InformationImageIndex = SImageLists.Success;
+        private const int WarningImageIndex = SImageLists.Warning;
+        private const int ErrorImageIndex = SImageLists.Error;
+        private const int HostImageIndex = SImageLists.Host;
 
         /// <summary>
         /// Boxes the image index so it can ride in a subitem Tag and be cast back later.
