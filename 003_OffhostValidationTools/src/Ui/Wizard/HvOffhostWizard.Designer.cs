@@ -32,7 +32,7 @@ namespace OffhostValidationTools.Ui.Wizard
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(HvOffhostWizard));
             _wizard = new Cyleno.Backup.Common.Wizard.WizardCtrl();
             _wDescription = new Cyleno.Backup.Common.Wizard.WizardPage();
-            descriptionPage1 = new DescriptionPage();
+            _descriptionPage = new DescriptionPage();
             _wPageSource = new Cyleno.Backup.Common.Wizard.WizardPage();
             _hvOffhostServer = new HvOffhostSourcePage();
             _wPageDetails = new Cyleno.Backup.Common.Wizard.WizardPage();
@@ -65,7 +65,7 @@ namespace OffhostValidationTools.Ui.Wizard
             // _wDescription
             // 
             _wDescription.AdvancedHelpLink = "/offhost_validate_tool.html";
-            _wDescription.Controls.Add(descriptionPage1);
+            _wDescription.Controls.Add(_descriptionPage);
             _wDescription.Description = "[TBD] Description";
             _wDescription.Dock = System.Windows.Forms.DockStyle.Fill;
             _wDescription.HelpLink = "/offhost_validate_tool.html";
@@ -75,12 +75,12 @@ namespace OffhostValidationTools.Ui.Wizard
             _wDescription.TabIndex = 0;
             _wDescription.Title = "[TBD] Description";
             // 
-            // descriptionPage1
+            // _descriptionPage
             // 
-            descriptionPage1.Location = new System.Drawing.Point(16, 13);
-            descriptionPage1.Name = "descriptionPage1";
-            descriptionPage1.Size = new System.Drawing.Size(486, 317);
-            descriptionPage1.TabIndex = 0;
+            _descriptionPage.Location = new System.Drawing.Point(16, 13);
+            _descriptionPage.Name = "_descriptionPage";
+            _descriptionPage.Size = new System.Drawing.Size(486, 317);
+            _descriptionPage.TabIndex = 0;
             // 
             // _wPageSource
             // 
@@ -173,6 +173,6 @@ namespace OffhostValidationTools.Ui.Wizard
         private WizardPage _wPageSummary;
         private SummaryPage _hvSummaryPage;
         private WizardPage _wDescription;
-        private DescriptionPage descriptionPage1;
+        private DescriptionPage _descriptionPage;
     }
 }

@@ -14,7 +14,7 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
         private System.Windows.Forms.Label _lblHostsCounts;
         private System.Windows.Forms.ContextMenuStrip _contextMenu;
         private System.Windows.Forms.ToolStripMenuItem copyToClipboardToolStripMenuItem;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label _lblLog;
         private System.Windows.Forms.LinkLabel _lblCancel;
         private System.Windows.Forms.Label _lblProgress;
 
@@ -48,7 +48,7 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
             this._listLog = new Cyleno.Backup.Common.UI.Controls.ListViewEx();
             this._chAction = new System.Windows.Forms.ColumnHeader();
             this._chDuration = new System.Windows.Forms.ColumnHeader();
-            this.label1 = new System.Windows.Forms.Label();
+            this._lblLog = new System.Windows.Forms.Label();
             this._lblCancel = new System.Windows.Forms.LinkLabel();
             this._lblProgress = new System.Windows.Forms.Label();
             this._contextMenu.SuspendLayout();
@@ -114,7 +114,7 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
             this._listLog.TabIndex = 0;
             this._listLog.UseCompatibleStateImageBehavior = false;
             this._listLog.View = System.Windows.Forms.View.Details;
-            this._listLog.KeyDown += new System.Windows.Forms.KeyEventHandler(this.ListLogXmlKeyDown);
+            this._listLog.KeyDown += new System.Windows.Forms.KeyEventHandler(this.ListLogKeyDown);
             // 
             // _chAction
             // 
@@ -126,14 +126,14 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
             this._chDuration.Text = "Duration";
             this._chDuration.Width = 70;
             // 
-            // label1
+            // _lblLog
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(-3, 43);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(59, 13);
-            this.label1.TabIndex = 15;
-            this.label1.Text = "[TBD] Log:";
+            this._lblLog.AutoSize = true;
+            this._lblLog.Location = new System.Drawing.Point(-3, 43);
+            this._lblLog.Name = "_lblLog";
+            this._lblLog.Size = new System.Drawing.Size(59, 13);
+            this._lblLog.TabIndex = 15;
+            this._lblLog.Text = "[TBD] Log:";
             // 
             // _lblCancel
             // 
@@ -166,7 +166,7 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
             this.Controls.Add(this._progress);
             this.Controls.Add(this._lblProgress);
             this.Controls.Add(this._lblCancel);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this._lblLog);
             this.Controls.Add(this._lblHostsCounts);
             this.Controls.Add(this._lblJobProgressLabel);
             this.Controls.Add(this._listLog);

@@ -370,7 +370,7 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
         /// Exact modifier match, so Ctrl+Shift+A or Ctrl+Shift+C is not handled here. Handled
         /// suppresses the list's default key processing.
         /// </summary>
-        private void ListLogXmlKeyDown(object sender, KeyEventArgs e)
+        private void ListLogKeyDown(object sender, KeyEventArgs e)
         {
             if(e.Modifiers == Keys.Control && e.KeyCode == Keys.A)
             {

@@ -38,7 +38,7 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
             this._lblViewReport.TabIndex = 1;
             this._lblViewReport.TabStop = true;
             this._lblViewReport.Text = "Report to get more details";
-            this._lblViewReport.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.LinkLabel1LinkClicked);
+            this._lblViewReport.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.LblViewReportLinkClicked);
             // 
             // _listSummary
             // 

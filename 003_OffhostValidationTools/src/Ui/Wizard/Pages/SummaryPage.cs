@@ -196,7 +196,7 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
             _fileName = OffhostValidationTools.Ui.Helpers.COffhostValidationReportGenerator.SaveReportToTemp(html);
         }
 
-        private void LinkLabel1LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void LblViewReportLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             try
             {
