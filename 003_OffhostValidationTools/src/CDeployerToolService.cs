@@ -47,8 +47,7 @@ namespace OffhostValidationTools
       private static String GetLocalDir()
       {
          Assembly currentAssembly = Assembly.GetExecutingAssembly();
-         string localDir = Path.GetDirectoryName(currentAssembly.Location);
-         return localDir;
+         return Path.GetDirectoryName(currentAssembly.Location);
       }
    }
 

@@ -39,8 +39,7 @@ namespace OffhostValidationTools.Ui.Helpers
 
         private CHvValidateSubmission GetSubmissions()
         {
-            var wiz = new CHvValidateSubmission(_offhost, GetSelectedHvHosts());
-            return wiz;
+            return new CHvValidateSubmission(_offhost, GetSelectedHvHosts());
         }
 
         public CHvProxy[] GetOffhosts()
@@ -51,8 +50,7 @@ namespace OffhostValidationTools.Ui.Helpers
         public IHvItem[] GetHvHosts()
         {
             var hierarchyHelper = new CHvHierarchyHelper();
-            var hosts = hierarchyHelper.DrillDownToHost();
-            return hosts;
+            return hierarchyHelper.DrillDownToHost();
         }
 
         public void AddHvHost(IHvItem item)

@@ -192,8 +192,7 @@ namespace OffhostValidationTools.Ui.Wizard
         /// <returns></returns>
         public static bool ResolveClosing()
         {
-            string MSG = TextMessages.CloseWizardQuestion;
-            return Informer.AskYesNo(MSG) == Answer.Yes;
+            return Informer.AskYesNo(TextMessages.CloseWizardQuestion) == Answer.Yes;
         }
 
         #endregion
