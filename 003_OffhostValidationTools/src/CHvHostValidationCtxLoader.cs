@@ -139,8 +139,8 @@ namespace OffhostValidationTools
                // this call.
                CHvWriterDocsCache cache = new CHvWriterDocsCache();
                CHvDbHost dbHost = new CHvDbHost(_host.Info);
-               CHvWriterDocument vmInfos = cache.GetWriterDoc(dbHost);
-               CHvWriterVmFileGroup[] vmsFiles = vmInfos.GetVmInfos();
+               CHvWriterDocument writerDoc = cache.GetWriterDoc(dbHost);
+               CHvWriterVmFileGroup[] vmsFiles = writerDoc.GetVmInfos();
                LogVms(vmsFiles);
                
                trace.Ok();

@@ -71,7 +71,7 @@ namespace OffhostValidationTools
                DumpVolumes(hostResult,"[TBD] Hardware vss provider was not found on host.");
                tlog.Warning("[TBD] Hardware vss provider was not found on host.");
                // An empty array, not null, so callers can iterate without a check.
-               return new CVolumeSnapshotRequest[0]{};
+               return new CVolumeSnapshotRequest[0];
             }
             catch( Exception ex)
             {
@@ -164,7 +164,7 @@ namespace OffhostValidationTools
             {
                if ( false == CSmbUtils.IsSmbPath(volMountPoint) )
                {
-                  CVolumeInfo hvVol = FindVolumesByMountPoints(volMountPoint);
+                  CVolumeInfo hvVol = FindVolumeByMountPoint(volMountPoint);
                   // An unmatched mount point is reported as a warning, not an error, and the VM is
                   // left out of the map, so its volume may later be skipped as empty.
                   if (hvVol == null)
@@ -227,9 +227,9 @@ namespace OffhostValidationTools
          List<string> result = new List<string>();
          foreach (CHvWriterFilesList list in vmInfo.FileLists)
          {
-            string smbPath = CHvUtils.GetVolMountPointByPath(list.FolderPath);
-            if (false == PathEx.Contains(result, smbPath))
-               result.Add(smbPath);
+            string mountPoint = CHvUtils.GetVolMountPointByPath(list.FolderPath);
+            if (false == PathEx.Contains(result, mountPoint))
+               result.Add(mountPoint);
          }
          return result.ToArray();
       }
@@ -252,11 +252,11 @@ namespace OffhostValidationTools
       /// Mount points are matched without regard to case; the first matching volume is returned, or
       /// null.
       /// </summary>
-      CVolumeInfo FindVolumesByMountPoints( string mountPoints )
+      CVolumeInfo FindVolumeByMountPoint( string mountPoint )
       {
          return Array.Find<CVolumeInfo>( _hostCtx.Volumes, delegate( CVolumeInfo checkingVol )
                                                            {
-                                                              return String.Equals( checkingVol.MountPoint, mountPoints, StringComparison.InvariantCultureIgnoreCase);
+                                                              return String.Equals( checkingVol.MountPoint, mountPoint, StringComparison.InvariantCultureIgnoreCase);
                                                            } );
       }
 

@@ -32,11 +32,11 @@ namespace OffhostValidationTools
          _toolTaskLog  = toolTaskLog;
          _disposeList  = new CDisposableList();
 
-         CHvDbHost hvHost2Connect = new CHvDbHost(_offhost.Info);
+         CHvDbHost dbOffhost = new CHvDbHost(_offhost.Info);
 
          // The proxy connection is registered before the host tester is created, so if tester
          // setup throws the connection is released with the dispose list.
-         _offhostHvIntegration = CCylenoHvIntegrator.Connect(_offhost.Name, _offhost.GetConnPoints(), hvHost2Connect.HvIntegrationOptions.MgmtPort, hvHost2Connect.GetConnectionCredentials());
+         _offhostHvIntegration = CCylenoHvIntegrator.Connect(_offhost.Name, _offhost.GetConnPoints(), dbOffhost.HvIntegrationOptions.MgmtPort, dbOffhost.GetConnectionCredentials());
          _disposeList.Add(_offhostHvIntegration);
 
          try
@@ -165,11 +165,11 @@ namespace OffhostValidationTools
       Guid             _snapshotId;
       CSnapshotResultInfo _resultInfo;
       CylenoOffhostTester  _hostTester;
-      internal COnHostSnapshotHolder(Guid snapshotId, CSnapshotResultInfo resultInfo, CylenoOffhostTester hostIntegrator)
+      internal COnHostSnapshotHolder(Guid snapshotId, CSnapshotResultInfo resultInfo, CylenoOffhostTester hostTester)
       {
          _snapshotId = snapshotId;
          _resultInfo = resultInfo;
-         _hostTester = hostIntegrator;
+         _hostTester = hostTester;
       }
 
       public void Dispose()

@@ -86,19 +86,19 @@ namespace OffhostValidationTools.Ui.Helpers
         /// Shows the tool tip in all cases.
         /// </summary>
         /// <param name="text">The text.</param>
-        /// <param name="pti">The pti.</param>
+        /// <param name="point">The point.</param>
         /// <param name="duration">The duration.</param>
-        private void ShowToolTip(string text, Point pti, int duration)
+        private void ShowToolTip(string text, Point point, int duration)
         {
             if (_listView.InvokeRequired)
             {
                 ShowToolTipDelegate del = ShowToolTip;
-                _listView.Invoke(del, text, pti, duration);
+                _listView.Invoke(del, text, point, duration);
             }
             else
             {
                 // Placed 10 px to the right of the cursor point.
-                _toolTip.Show(text, _listView, pti.X + 10, pti.Y, duration);
+                _toolTip.Show(text, _listView, point.X + 10, point.Y, duration);
             }
         }
 
@@ -205,7 +205,7 @@ namespace OffhostValidationTools.Ui.Helpers
         }
 
         // Delegates
-        private delegate void ShowToolTipDelegate(string text, Point pti, int duration);
+        private delegate void ShowToolTipDelegate(string text, Point point, int duration);
 
         private delegate void HideToolTipDelegate();
 
