@@ -7,7 +7,7 @@ using Cyleno.Backup.Core;
 namespace OffhostValidationTools
 {
     /// <summary>
-    /// XmlDocument associated with COffhostValidationResult.
+    /// XmlDocument of the offhost validation results.
     /// </summary>
     public class COffhostValidationXmlReport
     {

@@ -30,11 +30,10 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
         }
 
         /// <summary>
-        /// Gets a value indicating whether need to show this page.
+        /// Gets a value indicating whether this page is not to be shown again (the skip box is ticked).
         /// </summary>
         public bool Checked
         {
-            // True when the skip box is ticked, whatever the summary says.
             get
             {
                 return _chbSkipNext.Checked;
