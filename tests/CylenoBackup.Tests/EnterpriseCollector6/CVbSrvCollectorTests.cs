@@ -14,7 +14,7 @@ using Cyleno.Backup.ServerStub;
 using Cyleno.Common.Remoting;
 using Xunit;
 
-namespace CylenoBackup.Tests.Part001
+namespace CylenoBackup.Tests.EnterpriseCollector6
 {
     /// <summary>
     /// The collector's sessions and services through CVbSrvServiceProxy.Create against the backup server stand-in (stubs/CylenoBackupServerStub,
