@@ -3,7 +3,7 @@ using System.Linq;
 using Cyleno.Backup.HpSanLib;
 using Xunit;
 
-namespace CylenoBackup.Tests.Part002
+namespace CylenoBackup.Tests.HpSanLib
 {
     /// <summary>
     /// Connecting, reading, existence checks, iSCSI servers and snapshots over SSH against the CLIQ stand-in that
