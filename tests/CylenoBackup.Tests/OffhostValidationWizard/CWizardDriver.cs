@@ -9,7 +9,7 @@ using Cyleno.Backup.Common.Wizard;
 using OffhostValidationTools.Ui.Wizard;
 using Xunit;
 
-namespace CylenoBackup.Tests.Part003Wizard
+namespace CylenoBackup.Tests.OffhostValidationWizard
 {
     /// <summary>
     /// Starts the program itself (its Main, so the report finds report.xslt beside the entry assembly) on
@@ -18,7 +18,7 @@ namespace CylenoBackup.Tests.Part003Wizard
     /// </summary>
     internal sealed class CWizardDriver
     {
-        public readonly string Dir = Path.Combine(Path.GetTempPath(), "Part003Wizard-" + Guid.NewGuid().ToString("N"));
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "OffhostValidationWizard-" + Guid.NewGuid().ToString("N"));
         public readonly List<string> Messages = new List<string>();
         public HvOffhostWizard Form;
         public WizardCtrl Wizard;

@@ -8,12 +8,12 @@ using Cyleno.Backup.ProxyProvider;
 using OffhostValidationTools;
 using Xunit;
 
-namespace CylenoBackup.Tests.Part003Run
+namespace CylenoBackup.Tests.OffhostValidationRun
 {
     /// <summary>
     /// The validation run (CHvValidateSubmission.Process) over stand-in hosts described by an inventory written here.
     /// </summary>
-    [Collection("Part003 inventory")]
+    [Collection("OffhostValidation inventory")]
     public class CHvValidateSubmissionTests
     {
         private const string Sys = "b5946137-7b9f-4925-af80-51abd60b20d5";

@@ -7,13 +7,13 @@ using OffhostValidationTools.Ui.Controls;
 using OffhostValidationTools.Ui.Wizard.Pages;
 using Xunit;
 
-namespace CylenoBackup.Tests.Part003Wizard
+namespace CylenoBackup.Tests.OffhostValidationWizard
 {
     /// <summary>
     /// The wizard's pages, clicked through as a user does, over two stand-in hosts: "hvgood" passes the
     /// snapshot and import test, "hvsoft" has no hardware VSS provider.
     /// </summary>
-    [Collection("Part003 inventory")]
+    [Collection("OffhostValidation inventory")]
     public class HvOffhostWizardTests
     {
         private const string Hw = "3a0b6f1e-5d8c-4a7e-9c21-7f40e2d1a001";
