@@ -1,5 +1,5 @@
 // Stand-in for the System.Management.Automation namespace of Windows PowerShell: only the members that
-// 004_CylenoBackupHVAPI uses. PSObject wraps a CLR object and reads its properties case-insensitively,
+// CylenoBackupHVAPI uses. PSObject wraps a CLR object and reads its properties case-insensitively,
 // as PowerShell does; RunspaceInvoke hands scripts to the stand-in VMM server (VmmServer.cs).
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,5 @@
 // Stand-in for the System.Management.Automation.Runspaces namespace of Windows PowerShell: only the members
-// that 004_CylenoBackupHVAPI uses. A runspace sends each pipeline to the stand-in VMM server (VmmServer.cs);
+// that CylenoBackupHVAPI uses. A runspace sends each pipeline to the stand-in VMM server (VmmServer.cs);
 // loading the VMM snap-in or module does nothing, since the stand-in server answers the VMM cmdlets itself.
 using System.Collections.ObjectModel;
 using ScvmmStandIn;

@@ -1,5 +1,5 @@
 // Stand-in for the SCVMM server's object model: host groups, host clusters, hosts, VMs, their disks and volumes,
-// with the property names and types that the VMM cmdlets give 004_CylenoBackupHVAPI (it reads nested ones by
+// with the property names and types that the VMM cmdlets give CylenoBackupHVAPI (it reads nested ones by
 // reflection). The inventory is loaded from scvmm-data.xml; references by name or path there are linked here.
 using System;
 using System.Collections.Generic;

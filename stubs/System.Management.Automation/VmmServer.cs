@@ -1,6 +1,6 @@
 // Stand-in for an SCVMM server and its PowerShell cmdlets. It keeps the inventory of scvmm-data.xml in memory
 // (Remove-VM removes from it for the rest of the process) and answers the cmdlets and the script texts that
-// 004_CylenoBackupHVAPI sends: each script is matched whole against the templates below, PowerShell is not parsed.
+// CylenoBackupHVAPI sends: each script is matched whole against the templates below, PowerShell is not parsed.
 using System;
 using System.Collections.Generic;
 using System.IO;

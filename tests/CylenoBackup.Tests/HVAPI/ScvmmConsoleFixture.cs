@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using Xunit;
 
-namespace CylenoBackup.Tests.Part004
+namespace CylenoBackup.Tests.HVAPI
 {
     /// <summary>
     /// Makes sure the VMM console stand-in is registered before the first connection. .ci/run and the README export

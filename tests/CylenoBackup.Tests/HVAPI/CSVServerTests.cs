@@ -7,7 +7,7 @@ using Cyleno.Backup.HVAPI.SCVMM;
 using Cyleno.Backup.Model;
 using Xunit;
 
-namespace CylenoBackup.Tests.Part004
+namespace CylenoBackup.Tests.HVAPI
 {
     /// <summary>
     /// Connect, browse groups, hosts and clusters, list VMs, read their details and delete one, against the SCVMM
