@@ -78,12 +78,12 @@ namespace OffhostValidationTools
       /// Only starts the snapshot on the host and returns its id; completion must be polled through
       /// GetSnapshotState.
       /// </summary>
-      public Guid BeginSnapshot(string volumeMoountPoint, Guid providerId)
+      public Guid BeginSnapshot(string volumeMountPoint, Guid providerId)
       {
-         Log.Message("[{0}] Starting snapshot creation, volume '{1}', provider: '{2}'.", _hvHost?.Name, volumeMoountPoint, providerId.ToString());
+         Log.Message("[{0}] Starting snapshot creation, volume '{1}', provider: '{2}'.", _hvHost?.Name, volumeMountPoint, providerId.ToString());
          
          CInvokeInputArg arg = new CInvokeInputArg();
-         arg.SetString("VolumeMountPoint", volumeMoountPoint);
+         arg.SetString("VolumeMountPoint", volumeMountPoint);
          arg.SetGuid("ProviderId", providerId);
 
          CInvokeOutputArg resultArg = _invoker.Call("BeginSnapshot", arg);
