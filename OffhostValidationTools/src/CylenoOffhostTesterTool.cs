@@ -129,10 +129,10 @@ namespace OffhostValidationTools
          Log.Message("[{0}] Initializing '{1}' tool.", _hvHost.Name, CylenoOffhostTesterTool_NAME);
 
          String             remExePath = CDeployerToolHelper.Upload(_proxyDeployer.DeployerService, CylenoOffhostTesterTool_NAME, CylenoOffhostTesterTool_EXE);
-         CHvDbHost          hvHost     = new CHvDbHost(_hvHost.Info);
+         CHvDbHost          dbHost     = new CHvDbHost(_hvHost.Info);
          // The upload goes through the deployer service, while the tool is started through a
          // separate RPC connection on port 6160.
-         CRpcInvoker        rpcInvoker = CRpcInvoker.Connect(_hvHost.Name, _hvHost.GetConnPoints(),  hvHost.GetConnectionCredentials(), 6160);
+         CRpcInvoker        rpcInvoker = CRpcInvoker.Connect(_hvHost.Name, _hvHost.GetConnPoints(),  dbHost.GetConnectionCredentials(), 6160);
          _toolCmd                      = new CDeployerToolCommander(rpcInvoker);
          _invoker                      = _toolCmd.StartTool(CylenoOffhostTesterTool_NAME, remExePath);
       }
