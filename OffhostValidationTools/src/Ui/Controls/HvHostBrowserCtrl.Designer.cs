@@ -9,7 +9,7 @@ namespace OffhostValidationTools.Ui.Controls
 
         private Cyleno.Backup.Common.UI.Controls.ListViewEx _lvHosts;
         private ColumnHeader _colHost;
-        private ColumnHeader _colPath;
+        private ColumnHeader _colDescription;
 
 
         /// <summary> 
@@ -35,7 +35,7 @@ namespace OffhostValidationTools.Ui.Controls
         {
             this._lvHosts = new Cyleno.Backup.Common.UI.Controls.ListViewEx();
             this._colHost = new System.Windows.Forms.ColumnHeader();
-            this._colPath = new System.Windows.Forms.ColumnHeader();
+            this._colDescription = new System.Windows.Forms.ColumnHeader();
             this.SuspendLayout();
             // 
             // _lvHosts
@@ -43,7 +43,7 @@ namespace OffhostValidationTools.Ui.Controls
             this._lvHosts.CheckBoxes = true;
             this._lvHosts.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
             this._colHost,
-            this._colPath});
+            this._colDescription});
             this._lvHosts.Dock = System.Windows.Forms.DockStyle.Fill;
             this._lvHosts.FullRowSelect = true;
             this._lvHosts.GridLines = true;
@@ -60,10 +60,10 @@ namespace OffhostValidationTools.Ui.Controls
             this._colHost.Text = "Host";
             this._colHost.Width = 160;
             // 
-            // _colPath
+            // _colDescription
             // 
-            this._colPath.Text = "Description";
-            this._colPath.Width = 300;
+            this._colDescription.Text = "Description";
+            this._colDescription.Width = 300;
             //
             // HvHostBrowserCtrl
             // 
