@@ -139,7 +139,7 @@ namespace OffhostValidationTools.Ui.Wizard.Pages
             // 
             this._lblCancel.AutoSize = true;
             this._lblCancel.Enabled = false;
-            this._lblCancel.LinkColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(102)))), ((int)(((byte)(255)))));
+            this._lblCancel.LinkColor = System.Drawing.Color.FromArgb(0, 102, 255);
             this._lblCancel.Location = new System.Drawing.Point(420, 43);
             this._lblCancel.Name = "_lblCancel";
             this._lblCancel.Size = new System.Drawing.Size(63, 13);
