@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Cyleno.Backup.UI;
 using OffhostValidationTools.Ui.Controls;
 using OffhostValidationTools.Ui.Wizard.Pages;
 using Xunit;
@@ -52,8 +53,8 @@ namespace CylenoBackup.Tests.OffhostValidationWizard
                 SummaryPage summary = CWizardDriver.Get<SummaryPage>(driver.Form, "_hvSummaryPage");
                 ListViewItem[] hosts = CWizardDriver.Get<ListView>(summary, "_listSummary").Items.Cast<ListViewItem>().OrderBy(i => i.Text).ToArray();
                 Assert.Equal(new[] { "hvgood", "hvsoft" }, hosts.Select(i => i.Text));
-                // The result column's status image: 63 success, 64 warning.
-                Assert.Equal(new[] { 63, 64 }, hosts.Select(i => CWizardDriver.Get<int>(i.SubItems[1].Tag, "Index")));
+                // The result column's status image: success, then warning.
+                Assert.Equal(new[] { SImageLists.Success, SImageLists.Warning }, hosts.Select(i => CWizardDriver.Get<int>(i.SubItems[1].Tag, "Index")));
                 Assert.StartsWith("[TBD] Hardware vss provider was not found", hosts[1].SubItems[1].Text);
                 Assert.Equal("Process executed with warning", CWizardDriver.Get<Label>(summary, "_lblResult").Text);
 
