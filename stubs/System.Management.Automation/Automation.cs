@@ -1,6 +1,6 @@
 // Stand-in for the System.Management.Automation namespace of Windows PowerShell: only the members that
 // CylenoBackupHVAPI uses. PSObject wraps a CLR object and reads its properties case-insensitively,
-// as PowerShell does; RunspaceInvoke hands scripts to the stand-in VMM server (VmmServer.cs).
+// as PowerShell does; RunspaceInvoke hands scripts to the stand-in VMM server (ScvmmServer.cs).
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

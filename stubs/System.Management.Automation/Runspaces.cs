@@ -1,5 +1,5 @@
 // Stand-in for the System.Management.Automation.Runspaces namespace of Windows PowerShell: only the members
-// that CylenoBackupHVAPI uses. A runspace sends each pipeline to the stand-in VMM server (VmmServer.cs);
+// that CylenoBackupHVAPI uses. A runspace sends each pipeline to the stand-in VMM server (ScvmmServer.cs);
 // loading the VMM snap-in or module does nothing, since the stand-in server answers the VMM cmdlets itself.
 using System.Collections.ObjectModel;
 using ScvmmStandIn;
@@ -86,7 +86,7 @@ namespace System.Management.Automation.Runspaces
             if (Commands.Count != 1)
                 throw new NotSupportedException("The stand-in runs pipelines of one command.");
             var results = new Collection<PSObject>();
-            foreach (object result in VmmServer.Instance.Run(Commands[0]))
+            foreach (object result in ScvmmServer.Instance.Run(Commands[0]))
                 results.Add(result == null ? null : new PSObject(result));
             return results;
         }

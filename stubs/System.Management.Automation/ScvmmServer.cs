@@ -32,22 +32,22 @@ namespace ScvmmStandIn
         }
     }
 
-    internal class VmmServer
+    internal class ScvmmServer
     {
         /// <summary>
         /// Environment variable naming another inventory file than scvmm-data.xml beside the program.
         /// </summary>
         internal const string DataVariable = "SCVMM_STANDIN_DATA";
 
-        private static readonly Lazy<VmmServer> _instance = new Lazy<VmmServer>(() => new VmmServer(VmmData.Load(
+        private static readonly Lazy<ScvmmServer> _instance = new Lazy<ScvmmServer>(() => new ScvmmServer(VmmData.Load(
             Environment.GetEnvironmentVariable(DataVariable) ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "scvmm-data.xml"))));
 
         private readonly VmmData _data;
         private readonly List<Tuple<Regex, Func<Match, IEnumerable<object>>>> _scripts = new List<Tuple<Regex, Func<Match, IEnumerable<object>>>>();
 
-        internal static VmmServer Instance { get { return _instance.Value; } }
+        internal static ScvmmServer Instance { get { return _instance.Value; } }
 
-        private VmmServer(VmmData data)
+        private ScvmmServer(VmmData data)
         {
             _data = data;
             const string active = "($_.Status -ne \"Missing\") -and ($_.Status -ne \"Deleting\") -and ($_.Status -ne \"HostNotResponding\")";
