@@ -53,7 +53,7 @@ namespace ScvmmStandIn
             const string active = "($_.Status -ne \"Missing\") -and ($_.Status -ne \"Deleting\") -and ($_.Status -ne \"HostNotResponding\")";
             On("Get-VmHostCluster -VMMServer \"{S}\"", m => _data.Clusters);
             On("Get-VmHost -VMMServer \"{S}\" | where {!($_.HostCluster)  -and ($_.VirtualizationPlatform -eq 2) } | Select ID",
-                m => _data.Hosts.Where(h => h.HostCluster == null && (int)h.VirtualizationPlatform == 2).Select(h => new { h.ID }));
+                m => _data.Hosts.Where(h => h.HostCluster == null && h.VirtualizationPlatform == VirtualizationPlatform.HyperV).Select(h => new { h.ID }));
             On("$cluster = Get-VMHostCluster -VMMServer \"{S}\" | Where { $_.ID -eq \"{G}\" };Get-VM -VMMServer \"{S}\" | Where { ($_.Status -ne 102) -and ($_.Status -ne \"Missing\") -and ($_.IsHighlyAvailable) -and ($_.Status -ne \"Deleting\") -and ($_.Status -ne \"HostNotResponding\") -and ($cluster.Nodes -contains $_.VMHost) }",
                 m => _data.VMs.Where(vm => Running(vm) && vm.IsHighlyAvailable && _data.Clusters.Any(c => IdIs(c, m) && c.Nodes.Contains(vm.VMHost))));
             On("$hg = Get-VMHostGroup -VMMServer \"{S}\" | Where { $_.ID -eq  \"{G}\" };Get-Vm -VMMServer \"{S}\" | Where { ($_.HostGroupPath -eq $hg.Path) -or $_.HostGroupPath.StartsWith($hg.Path + \"\\\") }",
