@@ -55,7 +55,7 @@ namespace ScvmmStandIn
             On("Get-VmHost -VMMServer \"{S}\" | where {!($_.HostCluster)  -and ($_.VirtualizationPlatform -eq 2) } | Select ID",
                 m => _data.Hosts.Where(h => h.HostCluster == null && h.VirtualizationPlatform == VirtualizationPlatform.HyperV).Select(h => new { h.ID }));
             On("$cluster = Get-VMHostCluster -VMMServer \"{S}\" | Where { $_.ID -eq \"{G}\" };Get-VM -VMMServer \"{S}\" | Where { ($_.Status -ne 102) -and ($_.Status -ne \"Missing\") -and ($_.IsHighlyAvailable) -and ($_.Status -ne \"Deleting\") -and ($_.Status -ne \"HostNotResponding\") -and ($cluster.Nodes -contains $_.VMHost) }",
-                m => _data.VMs.Where(vm => Running(vm) && vm.IsHighlyAvailable && _data.Clusters.Any(c => IdIs(c, m) && c.Nodes.Contains(vm.VMHost))));
+                m => _data.VMs.Where(vm => PresentOnHost(vm) && vm.IsHighlyAvailable && _data.Clusters.Any(c => IdIs(c, m) && c.Nodes.Contains(vm.VMHost))));
             On("$hg = Get-VMHostGroup -VMMServer \"{S}\" | Where { $_.ID -eq  \"{G}\" };Get-Vm -VMMServer \"{S}\" | Where { ($_.HostGroupPath -eq $hg.Path) -or $_.HostGroupPath.StartsWith($hg.Path + \"\\\") }",
                 m => { string path = GroupPath(m); return _data.VMs.Where(vm => Same(vm.HostGroupPath, path) || vm.HostGroupPath.StartsWith(path + "\\")); });
             On("$hg = Get-VMHostGroup -VMMServer \"{S}\" | Where { $_.ID -eq  \"{G}\" };Get-Vm -VMMServer \"{S}\" | Where { $_.HostGroupPath -eq $hg.Path }",
@@ -71,9 +71,9 @@ namespace ScvmmStandIn
             On("Get-VMHost -VMMServer \"{S}\" | where { $_.VMHostGroup.Path -eq {P}}", m => _data.Hosts.Where(h => Same(h.VMHostGroup.Path, PathOf(m))));
             On("Get-VMHostCluster -VMMServer \"{S}\" | where { $_.HostGroup.Path -eq {P}}", m => _data.Clusters.Where(c => Same(c.HostGroup.Path, PathOf(m))));
             On("Get-VM -VmHost \"{H}\" -VMMServer \"{S}\" | Where { ($_.Status -ne 102)  -and " + active + "}",
-                m => _data.VMs.Where(vm => Same(vm.VMHost.Name, m.Groups["H"].Value) && Running(vm)));
+                m => _data.VMs.Where(vm => Same(vm.VMHost.Name, m.Groups["H"].Value) && PresentOnHost(vm)));
             On("Get-VM -VmHost \"{H}\" -VMMServer \"{S}\" | Where { ($_.Status -ne 102) -and (!$_.IsHighlyAvailable) -and " + active + "}",
-                m => _data.VMs.Where(vm => Same(vm.VMHost.Name, m.Groups["H"].Value) && Running(vm) && !vm.IsHighlyAvailable));
+                m => _data.VMs.Where(vm => Same(vm.VMHost.Name, m.Groups["H"].Value) && PresentOnHost(vm) && !vm.IsHighlyAvailable));
             On("(Get-Vm -ID \"{G}\" -VMMServer \"{S}\").{X}", m => new[] { Property(_data.VMs.FirstOrDefault(vm => IdIs(vm, m)), m.Groups["X"].Value) });
         }
 
@@ -148,7 +148,7 @@ namespace ScvmmStandIn
         /// <summary>
         /// Not Stored, Missing, Deleting or HostNotResponding.
         /// </summary>
-        private static bool Running(VM vm)
+        private static bool PresentOnHost(VM vm)
         {
             return vm.Status != VMComputerSystemState.Stored && Present(vm);
         }
