@@ -277,7 +277,7 @@ namespace Cyleno.Backup.HVAPI.SCVMM
         /// Gets vm instance by its identifier.
         /// </summary>
         /// <param name="hvRef">Vm identifier.</param>
-        /// <returns>VIVM instance.</returns>
+        /// <returns>CSVVM instance.</returns>
         public CSVVM GetVmByRef(Guid hvRef)
         {
             // Uses GetObjectByID, whereas FindVmByRef returns null when nothing is found.
@@ -337,7 +337,7 @@ namespace Cyleno.Backup.HVAPI.SCVMM
         /// Gets vm instance by its identifier.
         /// </summary>
         /// <param name="hvRef">Vm identifier.</param>
-        /// <returns>VIVM instance.</returns>
+        /// <returns>CSVVM instance.</returns>
         public CSVVM FindVmByRef(Guid hvRef)
         {
             PSObject obj = FindVMObjectByID(hvRef);
