@@ -32,30 +32,30 @@ namespace ScvmmStandIn
         }
     }
 
-    internal class VmmServer
+    internal class ScvmmServer
     {
         /// <summary>
         /// Environment variable naming another inventory file than scvmm-data.xml beside the program.
         /// </summary>
         internal const string DataVariable = "SCVMM_STANDIN_DATA";
 
-        private static readonly Lazy<VmmServer> _instance = new Lazy<VmmServer>(() => new VmmServer(VmmData.Load(
+        private static readonly Lazy<ScvmmServer> _instance = new Lazy<ScvmmServer>(() => new ScvmmServer(VmmData.Load(
             Environment.GetEnvironmentVariable(DataVariable) ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "scvmm-data.xml"))));
 
         private readonly VmmData _data;
         private readonly List<Tuple<Regex, Func<Match, IEnumerable<object>>>> _scripts = new List<Tuple<Regex, Func<Match, IEnumerable<object>>>>();
 
-        internal static VmmServer Instance { get { return _instance.Value; } }
+        internal static ScvmmServer Instance { get { return _instance.Value; } }
 
-        private VmmServer(VmmData data)
+        private ScvmmServer(VmmData data)
         {
             _data = data;
             const string active = "($_.Status -ne \"Missing\") -and ($_.Status -ne \"Deleting\") -and ($_.Status -ne \"HostNotResponding\")";
             On("Get-VmHostCluster -VMMServer \"{S}\"", m => _data.Clusters);
             On("Get-VmHost -VMMServer \"{S}\" | where {!($_.HostCluster)  -and ($_.VirtualizationPlatform -eq 2) } | Select ID",
-                m => _data.Hosts.Where(h => h.HostCluster == null && (int)h.VirtualizationPlatform == 2).Select(h => new { h.ID }));
+                m => _data.Hosts.Where(h => h.HostCluster == null && h.VirtualizationPlatform == VirtualizationPlatform.HyperV).Select(h => new { h.ID }));
             On("$cluster = Get-VMHostCluster -VMMServer \"{S}\" | Where { $_.ID -eq \"{G}\" };Get-VM -VMMServer \"{S}\" | Where { ($_.Status -ne 102) -and ($_.Status -ne \"Missing\") -and ($_.IsHighlyAvailable) -and ($_.Status -ne \"Deleting\") -and ($_.Status -ne \"HostNotResponding\") -and ($cluster.Nodes -contains $_.VMHost) }",
-                m => _data.VMs.Where(vm => Running(vm) && vm.IsHighlyAvailable && _data.Clusters.Any(c => IdIs(c, m) && c.Nodes.Contains(vm.VMHost))));
+                m => _data.VMs.Where(vm => PresentOnHost(vm) && vm.IsHighlyAvailable && _data.Clusters.Any(c => IdIs(c, m) && c.Nodes.Contains(vm.VMHost))));
             On("$hg = Get-VMHostGroup -VMMServer \"{S}\" | Where { $_.ID -eq  \"{G}\" };Get-Vm -VMMServer \"{S}\" | Where { ($_.HostGroupPath -eq $hg.Path) -or $_.HostGroupPath.StartsWith($hg.Path + \"\\\") }",
                 m => { string path = GroupPath(m); return _data.VMs.Where(vm => Same(vm.HostGroupPath, path) || vm.HostGroupPath.StartsWith(path + "\\")); });
             On("$hg = Get-VMHostGroup -VMMServer \"{S}\" | Where { $_.ID -eq  \"{G}\" };Get-Vm -VMMServer \"{S}\" | Where { $_.HostGroupPath -eq $hg.Path }",
@@ -71,9 +71,9 @@ namespace ScvmmStandIn
             On("Get-VMHost -VMMServer \"{S}\" | where { $_.VMHostGroup.Path -eq {P}}", m => _data.Hosts.Where(h => Same(h.VMHostGroup.Path, PathOf(m))));
             On("Get-VMHostCluster -VMMServer \"{S}\" | where { $_.HostGroup.Path -eq {P}}", m => _data.Clusters.Where(c => Same(c.HostGroup.Path, PathOf(m))));
             On("Get-VM -VmHost \"{H}\" -VMMServer \"{S}\" | Where { ($_.Status -ne 102)  -and " + active + "}",
-                m => _data.VMs.Where(vm => Same(vm.VMHost.Name, m.Groups["H"].Value) && Running(vm)));
+                m => _data.VMs.Where(vm => Same(vm.VMHost.Name, m.Groups["H"].Value) && PresentOnHost(vm)));
             On("Get-VM -VmHost \"{H}\" -VMMServer \"{S}\" | Where { ($_.Status -ne 102) -and (!$_.IsHighlyAvailable) -and " + active + "}",
-                m => _data.VMs.Where(vm => Same(vm.VMHost.Name, m.Groups["H"].Value) && Running(vm) && !vm.IsHighlyAvailable));
+                m => _data.VMs.Where(vm => Same(vm.VMHost.Name, m.Groups["H"].Value) && PresentOnHost(vm) && !vm.IsHighlyAvailable));
             On("(Get-Vm -ID \"{G}\" -VMMServer \"{S}\").{X}", m => new[] { Property(_data.VMs.FirstOrDefault(vm => IdIs(vm, m)), m.Groups["X"].Value) });
         }
 
@@ -148,7 +148,7 @@ namespace ScvmmStandIn
         /// <summary>
         /// Not Stored, Missing, Deleting or HostNotResponding.
         /// </summary>
-        private static bool Running(VM vm)
+        private static bool PresentOnHost(VM vm)
         {
             return vm.Status != VMComputerSystemState.Stored && Present(vm);
         }
