@@ -48,8 +48,8 @@ namespace Cyleno.Backup.Common.UI.Controls
             ImageList images = _listView.SmallImageList;
             int top = e.Bounds.Top + (e.Bounds.Height - images.ImageSize.Height) / 2;
             images.Draw(e.Graphics, e.Bounds.Left + 2, top, image);
-            Rectangle text = Rectangle.FromLTRB(e.Bounds.Left + images.ImageSize.Width + 4, e.Bounds.Top, e.Bounds.Right, e.Bounds.Bottom);
-            TextRenderer.DrawText(e.Graphics, e.SubItem.Text, _listView.Font, text,
+            Rectangle textBounds = Rectangle.FromLTRB(e.Bounds.Left + images.ImageSize.Width + 4, e.Bounds.Top, e.Bounds.Right, e.Bounds.Bottom);
+            TextRenderer.DrawText(e.Graphics, e.SubItem.Text, _listView.Font, textBounds,
                 selected ? SystemColors.HighlightText : SystemColors.WindowText,
                 TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
         }
