@@ -202,10 +202,9 @@ namespace Cyleno.Backup.EnterpriseCollector._65
             CCallSpec callSpec = CCallSpec.Make(_objRef, "GetBackupRepositoriesInfo");
             _invoker.Invoke(callSpec);
 
-            string resultStr = callSpec.OutSpec.ReturnValue.ToString();
             // The reply is a serialized Guid-to-string dictionary, in the same format GetJobs
             // returns.
-            return CSerialHelper.UnserialGuidStringDict(resultStr);
+            return CSerialHelper.UnserialGuidStringDict(callSpec.OutSpec.ReturnValue.ToString());
         }
 
         #endregion
@@ -220,8 +219,7 @@ namespace Cyleno.Backup.EnterpriseCollector._65
             CCallSpec callSpec = CCallSpec.Make(_objRef, "GetJobs");
             _invoker.Invoke(callSpec);
 
-            string resultStr = callSpec.OutSpec.ReturnValue.ToString();
-            return CSerialHelper.UnserialGuidStringDict(resultStr);
+            return CSerialHelper.UnserialGuidStringDict(callSpec.OutSpec.ReturnValue.ToString());
         }
 
         #endregion
